@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+
+namespace Scorpion.Import
+{
+    public class ImportBase
+    {
+        public static string ProjectName;
+                        
+        public static List<Color[,]> Tiles = new List<Color[,]>();
+        public static System.Collections.Generic.HashSet<Color> PaletteSet = new HashSet<Color>();
+                
+        public static void FromBitmap()
+        {
+            Setup();
+
+            Console.WriteLine("Load bitmap from which path?");
+            string path = Console.ReadLine();
+            Bitmap bm = (Bitmap)Image.FromFile(path);
+
+            // Map size is counted in whole 16x16 tiles; leftover pixels past a multiple of 16 on
+            // the right or bottom are ignored.
+            int Width = bm.Width / 16;
+            int Height = bm.Height / 16;
+
+            int[,] layer = new int[Width, Height];
+
+            for (int y = 0; y < Height; y++)
+            {
+                for (int x = 0; x < Width; x++)
+                {
+                    // Tile indices are stored one-based, so 0 stays free to mean an empty cell, as
+                    // in the secondary layer below.
+                    layer[x, y] = GetTile(bm, x, y) + 1;
+                }
+            }
+
+            string sLayer0 = "";
+            for (int y = 0; y < Height; y++)
+            {
+                for (int x = 0; x < Width; x++)
+                {
+                    sLayer0 += layer[x, y].ToString() + ",";
+                }
+                sLayer0 += Environment.NewLine;
+            }
+            // Trim drops the trailing newline, and Substring then drops the final comma, so each
+            // row but the last ends with a comma before its line break.
+            sLayer0 = sLayer0.Trim();
+            sLayer0 = sLayer0.Substring(0, sLayer0.Length - 1);
+
+            string sLayer1 = "";
+            //write an empty layer
+            for (int y = 0; y < Height; y++)
+            {
+                for (int x = 0; x < Width; x++)
+                {
+                    sLayer1 += "0,";
+                }
+                sLayer1 += Environment.NewLine;
+            }
+            sLayer1 = sLayer1.Trim();
+            sLayer1 = sLayer1.Substring(0, sLayer1.Length - 1);
+
+
+            // The template's placeholders are filled by plain text replacement, so each one must
+            // appear in the file spelled exactly as here.
+            string map = File.ReadAllText($"template\\map_frombitmap.tmx");
+
+            map = map.Replace("{mapwidth}", Width.ToString());
+            map = map.Replace("{mapheight}", Height.ToString());
+            map = map.Replace("{primarylayer}", sLayer0);
+            map = map.Replace("{secondarylayer}", sLayer1);
+            map = map.Replace("{tilecount}", Tiles.Count.ToString());
+
+            string project = File.ReadAllText("template\\project.txt");
+            // The project template is used as a format string, so any literal brace in it must be
+            // doubled or string.Format throws.
+            project = string.Format(project, ProjectName);
+            File.WriteAllText(ProjectName + "\\project.txt", project);
+
+            File.Copy("template\\project.ink", ProjectName + "\\project.ink", true);
+            File.Copy("template\\objects.png", ProjectName + "\\maps\\objects.png", true);
+
+            //Create tiles.png 16x16 tiles
+            Bitmap tilesBM = new Bitmap(256, Tiles.Count / 16 * 16 + 16);
+            int tileY = 0;
+            int tileX = 0;
+            foreach (Color[,] t in Tiles)
+            {
+                for (int ty = 0; ty < 16; ty++)
+                {
+                    for (int tx = 0; tx < 16; tx++)
+                    {
+                        tilesBM.SetPixel(tx + tileX * 16, ty + tileY * 16, t[tx, ty]);
+                    }
+                }
+                tileX++;
+                // Wraps to the next row after 16 tiles, matching the 256-pixel sheet width.
+                if (tileX == 16)
+                {
+                    tileX = 0;
+                    tileY++;
+                }
+            }
+
+            tilesBM.Save(ProjectName + $"\\maps\\tiles.png", ImageFormat.Png);
+            File.WriteAllText(ProjectName + "\\maps\\map.tmx", map);
+
+            ExportBlockPalette(ProjectName);
+        }
+
+        static void Setup()
+        {
+            Console.WriteLine("Give this project a name:");
+            ProjectName = Console.ReadLine();
+
+            SetupFolders();
+        }
+
+        public static void SetupFolders()
+        {
+            Directory.CreateDirectory(ProjectName);
+            Directory.CreateDirectory(ProjectName + "\\maps");
+            Directory.CreateDirectory(ProjectName + "\\panels");
+            Directory.CreateDirectory(ProjectName + "\\music");
+            Directory.CreateDirectory(ProjectName + "\\anim5");
+            Directory.CreateDirectory(ProjectName + "\\icons");
+        }
+
+        /// <summary>
+        /// Returns the zero-based index of the 16x16 cell at tile position (x, y), reusing an
+        /// identical stored tile or appending a new one and adding its colours to the palette set.
+        /// </summary>
+        static int GetTile(Bitmap bm, int x, int y)
+        {
+            foreach (Color[,] tile in Tiles)
+            {
+                bool wrong = false;
+                for (int ty = 0; ty < 16; ty++)
+                {
+                    for (int tx = 0; tx < 16; tx++)
+                    {
+                        Color c = bm.GetPixel(x * 16 + tx, y * 16 + ty);
+                        if (c != tile[tx, ty])
+                        {
+                            wrong = true;
+                            break;
+                        }
+                        // Never taken, since wrong is only set just before the break above; the
+                        // check after the inner loop handles the exit.
+                        if (wrong)
+                        {
+                            break;
+                        }
+                    }
+                    if (wrong)
+                    {
+                        break;
+                    }
+                }
+
+                if (!wrong)
+                {
+                    // IndexOf finds the same reference under test, so this is the position of the
+                    // matching tile.
+                    return Tiles.IndexOf(tile);
+                }
+            }
+
+            Color[,] col = new Color[16, 16];
+            for (int ty = 0; ty < 16; ty++)
+            {
+                for (int tx = 0; tx < 16; tx++)
+                {
+                    Color c = bm.GetPixel(x * 16 + tx, y * 16 + ty);
+                    col[tx, ty] = c;
+                    PaletteSet.Add(c);
+                }
+            }
+            Tiles.Add(col);
+            return Tiles.Count - 1;
+        }
+
+        /// <summary>
+        /// Writes a 16x16 8-bit indexed image whose pixels run through the ordered palette, one
+        /// index per pixel in row order, so the file shows every colour in use.
+        /// </summary>
+        internal static void ExportBlockPalette(string projectPath)
+        {
+            Bitmap tempImage = new Bitmap(16, 16, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+
+            List<Color> palette = new List<Color>(PaletteSet);
+            Function.OrderPalette(palette);
+
+            ColorPalette palettenew = tempImage.Palette;
+            byte[] columnPixels = new byte[256];
+
+            for (int colNum = 0; colNum < palette.Count; colNum++)
+            {
+                // Alpha is forced to 255 so every palette entry is opaque. An indexed palette has
+                // 256 entries, so more than 256 distinct colours fail here.
+                palettenew.Entries[colNum] = Color.FromArgb(255, palette[colNum]);
+                columnPixels[colNum] = (byte)colNum;
+            }
+
+            for (int blankColNums = palette.Count; blankColNums < 256; blankColNums++)
+            {
+                palettenew.Entries[blankColNums] = Color.Black;
+            }
+
+            tempImage.Palette = palettenew;
+
+            BitmapData bitmapData = tempImage.LockBits(new Rectangle(0, 0, tempImage.Width, tempImage.Height), ImageLockMode.ReadWrite, tempImage.PixelFormat);
+            // Copying 256 bytes in one block relies on each 16-pixel row taking exactly 16 bytes
+            // in the locked data.
+            System.Runtime.InteropServices.Marshal.Copy(columnPixels, 0, bitmapData.Scan0, columnPixels.Length);
+            tempImage.UnlockBits(bitmapData);
+            tempImage.Save(projectPath + "\\project_palette.png");
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace TiledSharp
+{
+    /// <summary>
+    /// Common to all named map elements.
+    /// </summary>
+    public interface ITmxElement
+    {
+        string Name { get; }
+    }
+}

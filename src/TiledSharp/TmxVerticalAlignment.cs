@@ -1,0 +1,12 @@
+namespace TiledSharp
+{
+    /// <summary>
+    /// Vertical alignment for text inside its box.
+    /// </summary>
+    public enum TmxVerticalAlignment
+    {
+        Top,
+        Center,
+        Bottom
+    }
+}
