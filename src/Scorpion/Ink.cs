@@ -218,7 +218,7 @@ namespace Scorpion
 					if (parsedLine.Contains(":"))
 					{
 						string[] dialogueData = parsedLine.Split(Convert.ToChar(":"));
-						if (!dialogueData.Contains(" ")) //space indicates narrative
+						if (!dialogueData[0].Contains(" ")) //space indicates narrative
 						{
 							characterCode = dialogueData[0].ToLower().Trim();
 							parsedLine = parsedLine.Substring(characterCode.Length + 1).Trim();
@@ -235,7 +235,7 @@ namespace Scorpion
 							foreach (string extension in extensions)
 							{
 								// Tries .gif then .png under the portrait root.
-								string portraitPath = Program.ImportFolder + OutputProject.Instance.Talkpad_PortraitRoot + @"\" + characterCode + extension;
+								string portraitPath = Program.ImportFolder + OutputProject.Instance.Talkpad_PortraitRoot + "/" + characterCode + extension;
 
 								if (
 										!Function.IsInvalidPath(portraitPath) &&

@@ -40,7 +40,7 @@ namespace Scorpion
                     {
                         // Only folders with a project.txt are offered, and any folder whose name
                         // contains "template" is left out.
-                        if (File.Exists(dir + "\\project.txt") && !dir.ToLower().Contains("template"))
+                        if (File.Exists(dir + "/project.txt") && !dir.ToLower().Contains("template"))
                         {
                             compileFolders.Add(dir);
                         }
@@ -94,13 +94,13 @@ namespace Scorpion
                     {
                         // A non-numeric or out-of-range choice throws here and is reported by the
                         // outer catch.
-                        ImportFolder = compileFolders[int.Parse(userInput) - 1] + "\\";
+                        ImportFolder = compileFolders[int.Parse(userInput) - 1] + "/";
                     }                    
                 }
                 else
                 {
                     // A folder given on the command line skips the menu entirely.
-                    ImportFolder = args[0] + "\\";
+                    ImportFolder = args[0] + "/";
                 }
 
                 Console.WriteLine("Compiling project folder at " + ImportFolder);
@@ -149,7 +149,7 @@ namespace Scorpion
                         // The whole line is lower-cased before anything else, so keys, section
                         // names, file names and script names all reach the handlers in lower case.
                         // Text after the first "//" is dropped as a comment.
-                        string line = Function.Split(r.Trim().ToLower(), "//")[0].Trim();
+                        string line = Function.Split(r.Trim().ToLower().Replace("//", "\n"), "\n")[0].Trim();
 
                         if (string.IsNullOrEmpty(line))
                         {
@@ -260,11 +260,11 @@ namespace Scorpion
                                     switch (key)
                                     {
                                         case "output":
-                                            // Output paths are built by adding backslashes, so the
+                                            // Output paths are built by adding slashes, so the
                                             // value is a folder path without a trailing separator.
                                             // The runtime files are overwritten on every compile.
-                                            OutputFolder = value + "\\";
-                                            OutputFolderData = OutputFolder + "data\\";
+                                            OutputFolder = value + "/";
+                                            OutputFolderData = OutputFolder + "data/";
                                             Directory.CreateDirectory(OutputFolder);
                                             Directory.CreateDirectory(OutputFolderData);
                                             File.Copy("game.exe", OutputFolder + "game.exe", true);

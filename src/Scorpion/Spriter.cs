@@ -89,8 +89,9 @@ namespace Scorpion
                         try
                         {
                             // The value is appended directly to the directory name, with no
-                            // separator added between them.
-                            string accessPath = Path.GetDirectoryName(Program.ImportFolder + path) + value;
+                            // separator added between them; it starts with its own separator,
+                            // written as a backslash.
+                            string accessPath = Path.GetDirectoryName(Program.ImportFolder + path) + value.Replace('\\', '/');
                             currentFrame.Image = new Bitmap(accessPath);
                             byte[] hash;
 

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Drawing;
 using Newtonsoft.Json;
-using Scorpion.Parse;
 using Scorpion;
 
 namespace Scorpion.Export

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Scorpion.Sections;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -287,7 +286,7 @@ namespace Scorpion.Export
         public int HandleX = 0;
         public int HandleY = 0;
 
-        public Box Box = null;
+        public Box Box;
 
         internal static Dictionary<string, GameImage> UniqueFrames = new Dictionary<string, GameImage>();
         internal static Dictionary<string, GameImage> Frames = new Dictionary<string, GameImage>();

@@ -499,7 +499,8 @@ namespace Scorpion.Export
     {
         actor = 0x0,
         player,
-        playerprojectile
+        playerprojectile,
+        plain
     }
     public enum MoveTypes
     {
@@ -512,6 +513,7 @@ namespace Scorpion.Export
         /// Numbering skips from 4 to 8, so these values are not contiguous.
         /// </summary>
         cpu_pursuit = 0x8,
+        stationary
     }
 
     /// <summary>
@@ -547,6 +549,10 @@ namespace Scorpion.Export
         right,
         downleft,
         down,
-        downright
+        downright,
+        /// <summary>
+        /// The slot that no direction fills: the spawn animation's place in an animation set.
+        /// </summary>
+        LOOK_DEFAULT = na
     }
 }

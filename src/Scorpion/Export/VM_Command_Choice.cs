@@ -1,4 +1,3 @@
-using Scorpion.Parse;
 using System.Collections.Generic;
 
 namespace Scorpion.Export

@@ -69,7 +69,7 @@ namespace Scorpion.Import
 
             // The template's placeholders are filled by plain text replacement, so each one must
             // appear in the file spelled exactly as here.
-            string map = File.ReadAllText($"template\\map_frombitmap.tmx");
+            string map = File.ReadAllText("template/map_frombitmap.tmx");
 
             map = map.Replace("{mapwidth}", Width.ToString());
             map = map.Replace("{mapheight}", Height.ToString());
@@ -77,14 +77,14 @@ namespace Scorpion.Import
             map = map.Replace("{secondarylayer}", sLayer1);
             map = map.Replace("{tilecount}", Tiles.Count.ToString());
 
-            string project = File.ReadAllText("template\\project.txt");
+            string project = File.ReadAllText("template/project.txt");
             // The project template is used as a format string, so any literal brace in it must be
             // doubled or string.Format throws.
             project = string.Format(project, ProjectName);
-            File.WriteAllText(ProjectName + "\\project.txt", project);
+            File.WriteAllText(ProjectName + "/project.txt", project);
 
-            File.Copy("template\\project.ink", ProjectName + "\\project.ink", true);
-            File.Copy("template\\objects.png", ProjectName + "\\maps\\objects.png", true);
+            File.Copy("template/project.ink", ProjectName + "/project.ink", true);
+            File.Copy("template/objects.png", ProjectName + "/maps/objects.png", true);
 
             //Create tiles.png 16x16 tiles
             Bitmap tilesBM = new Bitmap(256, Tiles.Count / 16 * 16 + 16);
@@ -108,13 +108,13 @@ namespace Scorpion.Import
                 }
             }
 
-            tilesBM.Save(ProjectName + $"\\maps\\tiles.png", ImageFormat.Png);
-            File.WriteAllText(ProjectName + "\\maps\\map.tmx", map);
+            tilesBM.Save(ProjectName + "/maps/tiles.png", ImageFormat.Png);
+            File.WriteAllText(ProjectName + "/maps/map.tmx", map);
 
             ExportBlockPalette(ProjectName);
         }
 
-        static void Setup()
+        internal static void Setup()
         {
             Console.WriteLine("Give this project a name:");
             ProjectName = Console.ReadLine();
@@ -125,11 +125,11 @@ namespace Scorpion.Import
         public static void SetupFolders()
         {
             Directory.CreateDirectory(ProjectName);
-            Directory.CreateDirectory(ProjectName + "\\maps");
-            Directory.CreateDirectory(ProjectName + "\\panels");
-            Directory.CreateDirectory(ProjectName + "\\music");
-            Directory.CreateDirectory(ProjectName + "\\anim5");
-            Directory.CreateDirectory(ProjectName + "\\icons");
+            Directory.CreateDirectory(ProjectName + "/maps");
+            Directory.CreateDirectory(ProjectName + "/panels");
+            Directory.CreateDirectory(ProjectName + "/music");
+            Directory.CreateDirectory(ProjectName + "/anim5");
+            Directory.CreateDirectory(ProjectName + "/icons");
         }
 
         /// <summary>
@@ -220,7 +220,7 @@ namespace Scorpion.Import
             // in the locked data.
             System.Runtime.InteropServices.Marshal.Copy(columnPixels, 0, bitmapData.Scan0, columnPixels.Length);
             tempImage.UnlockBits(bitmapData);
-            tempImage.Save(projectPath + "\\project_palette.png");
+            tempImage.Save(projectPath + "/project_palette.png");
         }
     }
 }

@@ -1,0 +1,3 @@
+// The story of a generated project starts here.
+== start ==
+-> end
