@@ -25,6 +25,24 @@ namespace Scorpion.Controls
         /// </summary>
         private readonly List<Microsoft.Research.DynamicDataDisplay.ChartPlotter> _charts;
 
+        public LogControl()
+        {
+            InitializeComponent();
+            _charts = new List<Microsoft.Research.DynamicDataDisplay.ChartPlotter> { rpmChart, throttleChart, voltageInputChart, currentChart, temperatureChart, motorTemperatureChart };
+            foreach (var chart in _charts)
+            {
+                // The chart zooms itself first; OnZoom then brings the other charts along.
+                chart.AddHandler(MouseWheelEvent, new MouseWheelEventHandler(OnZoom), true);
+                chart.MouseNavigation.Panning += OnPan;
+            }
+
+            var axes = new[] { ValueConverter.Time, ValueConverter.Rpm, ValueConverter.Throttle, ValueConverter.VoltageInput, ValueConverter.Current, ValueConverter.Temperature, ValueConverter.MotorTemperature };
+            xAxisComboBox.ItemsSource = axes;
+            yAxisComboBox.ItemsSource = axes;
+
+            ControllerManager.ControllerChanged += OnControllerChanged;
+        }
+
         private void bindTableSource(int n1 = 0, int n2 = int.MaxValue)
         {
             // The selection is cleared before the items are replaced.

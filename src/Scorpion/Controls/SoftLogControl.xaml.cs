@@ -24,6 +24,25 @@ namespace Scorpion.Controls
         private readonly LogItem[] _emptyLogSource;
         private readonly List<ChartPlotter> _charts;
 
+        public SoftLogControl()
+        {
+            InitializeComponent();
+            _emptyLogSource = new LogItem[0];
+            _charts = new List<ChartPlotter> { rpmChart, throttleChart, voltageInputChart, currentChart, temperatureChart, motorTemperatureChart };
+            foreach (var chart in _charts)
+            {
+                // The chart zooms itself first; OnZoom then brings the other charts along.
+                chart.AddHandler(MouseWheelEvent, new MouseWheelEventHandler(OnZoom), true);
+                chart.MouseNavigation.Panning += OnPan;
+            }
+
+            var axes = new[] { ValueConverter.Time, ValueConverter.Rpm, ValueConverter.Throttle, ValueConverter.VoltageInput, ValueConverter.Current, ValueConverter.Temperature, ValueConverter.MotorTemperature };
+            xAxisComboBox.ItemsSource = axes;
+            yAxisComboBox.ItemsSource = axes;
+
+            ControllerManager.ControllerChanged += OnControllerChanged;
+        }
+
         /// <summary>
         /// Binds the table to a copy of the log taken now. Later log changes, including Clear, show
         /// only after this runs again.
@@ -35,14 +54,14 @@ namespace Scorpion.Controls
                 var logData = ControllerManager.Controller.SoftLog.ToArray();
 
                 logTable.ItemsSource = logData;
-                recordsTextBlock.Text = string.Format(Resources.Records1, logData.Length);
+                recordsTextBlock.Text = string.Format(Properties.Resources.Records1, logData.Length);
             }
             else
             {
                 // With no controller the table still gets a LogItem[], so the CSV export's cast of
                 // ItemsSource finds an array.
                 logTable.ItemsSource = _emptyLogSource;
-                recordsTextBlock.Text = string.Format(Resources.Records1, 0);
+                recordsTextBlock.Text = string.Format(Properties.Resources.Records1, 0);
             }
         }
 
@@ -74,7 +93,7 @@ namespace Scorpion.Controls
                     new Pen(new SolidColorBrush(Colors.Black), 1.0) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat },
                     new PenDescription("Max"));
 
-                new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Throttle, Dispatcher).ToLineGraph(throttleChart, Settings.Default.ThrottleChartColor, graphName: Resources.Throttle);
+                new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Throttle, Dispatcher).ToLineGraph(throttleChart, Settings.Default.ThrottleChartColor, graphName: Properties.Resources.Throttle);
                 throttleChart.AddLineGraph(
                     new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Throttle, Dispatcher) { Boundary = "ymin" },
                     new Pen(new SolidColorBrush(Colors.Black), 1.0) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat },
@@ -84,7 +103,7 @@ namespace Scorpion.Controls
                     new Pen(new SolidColorBrush(Colors.Black), 1.0) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat },
                     new PenDescription("Max"));
 
-                new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.VoltageInput, Dispatcher).ToLineGraph(voltageInputChart, Settings.Default.VoltageInputChartColor, graphName: Resources.InputVoltageV);
+                new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.VoltageInput, Dispatcher).ToLineGraph(voltageInputChart, Settings.Default.VoltageInputChartColor, graphName: Properties.Resources.InputVoltageV);
                 voltageInputChart.AddLineGraph(
                     new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.VoltageInput, Dispatcher) { Boundary = "ymin" },
                     new Pen(new SolidColorBrush(Colors.Black), 1.0) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat },
@@ -94,7 +113,7 @@ namespace Scorpion.Controls
                     new Pen(new SolidColorBrush(Colors.Black), 1.0) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat },
                     new PenDescription("Max"));
 
-                new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Current, Dispatcher).ToLineGraph(currentChart, Settings.Default.CurrentChartColor, graphName: Resources.CurrentA);
+                new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Current, Dispatcher).ToLineGraph(currentChart, Settings.Default.CurrentChartColor, graphName: Properties.Resources.CurrentA);
                 currentChart.AddLineGraph(
                     new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Current, Dispatcher) { Boundary = "ymin" },
                     new Pen(new SolidColorBrush(Colors.Black), 1.0) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat },
@@ -104,7 +123,7 @@ namespace Scorpion.Controls
                     new Pen(new SolidColorBrush(Colors.Black), 1.0) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat },
                     new PenDescription("Max"));
 
-                new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Temperature, Dispatcher).ToLineGraph(temperatureChart, Settings.Default.TemperatureChartColor, graphName: Resources.TemperatureC);
+                new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Temperature, Dispatcher).ToLineGraph(temperatureChart, Settings.Default.TemperatureChartColor, graphName: Properties.Resources.TemperatureC);
                 temperatureChart.AddLineGraph(
                     new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Temperature, Dispatcher) { Boundary = "ymin" },
                     new Pen(new SolidColorBrush(Colors.Black), 1.0) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat },
@@ -114,7 +133,7 @@ namespace Scorpion.Controls
                     new Pen(new SolidColorBrush(Colors.Black), 1.0) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat },
                     new PenDescription("Max"));
 
-                new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.MotorTemperature, Dispatcher).ToLineGraph(motorTemperatureChart, Settings.Default.MotorTemperatureChartColor, graphName: Resources.MotorTemperatureC);
+                new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.MotorTemperature, Dispatcher).ToLineGraph(motorTemperatureChart, Settings.Default.MotorTemperatureChartColor, graphName: Properties.Resources.MotorTemperatureC);
                 motorTemperatureChart.AddLineGraph(
                     new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.MotorTemperature, Dispatcher) { Boundary = "ymin" },
                     new Pen(new SolidColorBrush(Colors.Black), 1.0) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat },
@@ -148,32 +167,32 @@ namespace Scorpion.Controls
 
                 if (rpmCheckBox.IsChecked.HasValue && rpmCheckBox.IsChecked.Value)
                 {
-                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Rpm, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.RpmChartColor, graphName: Resources.RPM));
+                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Rpm, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.RpmChartColor, graphName: Properties.Resources.RPM));
                 }
 
                 if (throttleCheckBox.IsChecked.HasValue && throttleCheckBox.IsChecked.Value)
                 {
-                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Throttle, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.ThrottleChartColor, graphName: Resources.Throttle));
+                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Throttle, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.ThrottleChartColor, graphName: Properties.Resources.Throttle));
                 }
 
                 if (voltageCheckBox.IsChecked.HasValue && voltageCheckBox.IsChecked.Value)
                 {
-                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.VoltageInput, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.VoltageInputChartColor, graphName: Resources.InputVoltageV));
+                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.VoltageInput, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.VoltageInputChartColor, graphName: Properties.Resources.InputVoltageV));
                 }
 
                 if (currentCheckBox.IsChecked.HasValue && currentCheckBox.IsChecked.Value)
                 {
-                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Current, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.CurrentChartColor, graphName: Resources.CurrentA));
+                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Current, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.CurrentChartColor, graphName: Properties.Resources.CurrentA));
                 }
 
                 if (temperatureCheckBox.IsChecked.HasValue && temperatureCheckBox.IsChecked.Value)
                 {
-                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Temperature, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.TemperatureChartColor, graphName: Resources.TemperatureC));
+                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Temperature, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.TemperatureChartColor, graphName: Properties.Resources.TemperatureC));
                 }
 
                 if (motorTemperatureCheckBox.IsChecked.HasValue && motorTemperatureCheckBox.IsChecked.Value)
                 {
-                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.MotorTemperature, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.MotorTemperatureChartColor, graphName: Resources.MotorTemperatureC));
+                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.MotorTemperature, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.MotorTemperatureChartColor, graphName: Properties.Resources.MotorTemperatureC));
                 }
             }
 

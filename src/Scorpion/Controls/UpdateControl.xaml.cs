@@ -75,7 +75,7 @@ namespace Scorpion.Controls
 		{
 			// The list is cleared before refilling so a repeated check never duplicates rows.
 			_updates.Clear();
-			foreach (var u in ControllerManager.CheckFirmware(Window.GetWindow(this)))
+			foreach (FirmwareUpdate u in ControllerManager.CheckFirmware(Window.GetWindow(this)))
 			{
 			    // A package whose version string equals the controller's configured version is
 			    // styled INSTALLED; otherwise its Info value becomes the style and selects the row

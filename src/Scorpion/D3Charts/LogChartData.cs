@@ -150,10 +150,10 @@ namespace Scorpion.D3Charts
 			return new LogChartDataIterator(this, _n1, _n2);
 		}
 
-		public LogChartData ToLineGraph(Plotter2D plotter, Color color, double thickness, string description)
+		public LogChartData ToLineGraph(Plotter2D plotter, Color color, double thickness = 2, string graphName = null)
 		{
-			PenDescription des = new PenDescription(description);
-			GrpahName = description;
+			PenDescription des = new PenDescription(graphName);
+			GrpahName = graphName;
 			LineGraph lineGraph = new LineGraph
 			{
 				DataSource = this,
@@ -165,6 +165,12 @@ namespace Scorpion.D3Charts
 			NewLegend.SetDescription(lineGraph, des.Brief);
 			plotter.Children.Add(lineGraph);
 			return this;
+		}
+
+		/// <summary>Adds a line of this data drawn with the given pen to the plotter.</summary>
+		public LineGraph AddLineGraph(Plotter2D plotter, Pen pen, Description description)
+		{
+			return plotter.AddLineGraph(this, pen, description);
 		}
 	}
 

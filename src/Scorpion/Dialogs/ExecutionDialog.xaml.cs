@@ -157,9 +157,9 @@ namespace Scorpion.Dialogs {
             // Minimum and Maximum are set before Value so WPF coerces Value into the new range
             // rather than the previous one. For example, with an old range of 0..10, a Value of 50
             // would otherwise clamp to 10.
-            this.progressBar.Minimum = value.Min;
-            this.progressBar.Maximum = value.Max;
-            this.progressBar.Value = value.Value;
+            this.progressBar.Minimum = (double)value.Min;
+            this.progressBar.Maximum = (double)value.Max;
+            this.progressBar.Value = (double)value.Value;
             this.progressBar.Visibility = Visibility.Visible;
         }
         #endregion

@@ -49,4 +49,12 @@ namespace Scorpion.Lib
 		/// <summary> Entity marked with attribute and all its members considered used. </summary>
 		WithMembers = Itself | Members,
 	}
+
+	/// <summary>
+	/// Marks a method that raises PropertyChanged for the property named by its argument.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute
+	{
+	}
 }

@@ -26,7 +26,7 @@ namespace Scorpion.Controls.Configurations
             DataContext = ControllerManager.ConfigurationDescriptor;
             toolBar.DataContext = null;
             // The template list is read once here and again only after a save to file.
-            templatesTable.ItemsSource = Template.SearchTemplates();
+            templatesTable.ItemsSource = Templates.Template.SearchTemplates();
         }
 
         #region Обработка событий
@@ -36,7 +36,7 @@ namespace Scorpion.Controls.Configurations
             OpenFileDialog openFileDialog = new OpenFileDialog
             {
                 AddExtension = true,
-                InitialDirectory = Template.DIR,
+                InitialDirectory = Templates.Template.DIR,
                 Filter = @"xml|*.xml"
             };
 
@@ -53,7 +53,7 @@ namespace Scorpion.Controls.Configurations
             SaveFileDialog saveFileDialog = new SaveFileDialog
             {
                 AddExtension = true,
-                InitialDirectory = Template.DIR,
+                InitialDirectory = Templates.Template.DIR,
                 Filter = @"xml|*.xml"
 
             };
@@ -62,7 +62,7 @@ namespace Scorpion.Controls.Configurations
                 ControllerManager.SaveConfigurationToXml(saveFileDialog.FileName, Window.GetWindow(this));
                 // The list is refreshed because the saved file may be a new template in
                 // Template.DIR.
-                templatesTable.ItemsSource = Template.SearchTemplates();
+                templatesTable.ItemsSource = Templates.Template.SearchTemplates();
             }
 
         }
