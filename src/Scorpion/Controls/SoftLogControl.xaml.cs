@@ -36,9 +36,8 @@ namespace Scorpion.Controls
                 chart.MouseNavigation.Panning += OnPan;
             }
 
-            var axes = new[] { ValueConverter.Time, ValueConverter.Rpm, ValueConverter.Throttle, ValueConverter.VoltageInput, ValueConverter.Current, ValueConverter.Temperature, ValueConverter.MotorTemperature };
-            xAxisComboBox.ItemsSource = axes;
-            yAxisComboBox.ItemsSource = axes;
+            xAxisComboBox.ItemsSource = ValueConverter.All;
+            yAxisComboBox.ItemsSource = ValueConverter.All;
 
             ControllerManager.ControllerChanged += OnControllerChanged;
         }

@@ -335,6 +335,9 @@ namespace Scorpion.D3Charts
 		public static readonly ValueConverter MotorTemperature =
 			new ValueConverter("Motor temperature, °C", i => Math.Round(i.MotorTemperature, 1));
 
+		/// <summary>Every value of a log item, in the order the axis lists offer them.</summary>
+		public static readonly ValueConverter[] All = { Time, Rpm, Throttle, VoltageInput, Current, Temperature, MotorTemperature };
+
 		/// <summary>
 		/// Instantiates the new instance of ValueConverter with a given name and converter.
 		/// </summary>
