@@ -147,6 +147,8 @@ namespace Scorpion
 
         private void Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
         {
+            if (Equals(field, value))
+                return;
             field = value;
             OnPropertyChanged(propertyName);
             IsModified = true;

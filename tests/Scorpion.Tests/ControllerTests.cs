@@ -119,12 +119,15 @@ namespace Scorpion.Tests
                 try
                 {
                     bench.Descriptor.punch_start_rot_val_u8.Value = 7;
+                    bench.Descriptor.thrtl_fwd_curve_i16.Value = 52;
                     bench.Descriptor.SaveValuesXml(path, "Bench setup");
                     bench.Descriptor.punch_start_rot_val_u8.Value = 9;
+                    bench.Descriptor.thrtl_fwd_curve_i16.Value = 60;
 
                     bench.Descriptor.LoadValuesXml(path);
 
                     Assert.Equal(7, bench.Descriptor.punch_start_rot_val_u8.Value);
+                    Assert.Equal(52, bench.Descriptor.thrtl_fwd_curve_i16.Value);
                     Template found = Template.SearchTemplates().Single(t => t.FilePath == path);
                     Assert.Equal("Bench setup", found.Description.Trim());
                 }
