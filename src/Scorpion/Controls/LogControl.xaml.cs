@@ -40,6 +40,7 @@ namespace Scorpion.Controls
             yAxisComboBox.ItemsSource = ValueConverter.All;
 
             ControllerManager.ControllerChanged += OnControllerChanged;
+            bindTableSource();
         }
 
         private void bindTableSource(int n1 = 0, int n2 = int.MaxValue)

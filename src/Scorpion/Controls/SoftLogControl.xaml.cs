@@ -40,6 +40,7 @@ namespace Scorpion.Controls
             yAxisComboBox.ItemsSource = ValueConverter.All;
 
             ControllerManager.ControllerChanged += OnControllerChanged;
+            bindTableSource();
         }
 
         /// <summary>
