@@ -12,8 +12,9 @@ namespace Scorpion
     ///     Configuration of the controller: the 598-byte block at 0x020000 of the controller's memory.
     /// </summary>
     /// <remarks>
-    ///     Every setter raises PropertyChanged with the member's own name and marks the configuration
-    ///     modified; a change of a point of a curve counts as a change of the curve.
+    ///     A setter that changes its value raises PropertyChanged with the member's own name and marks
+    ///     the configuration modified; setting the value already held raises nothing. A change of a
+    ///     point of a curve counts as a change of the curve.
     /// </remarks>
     public class Configuration : INotifyPropertyChanged
     {
