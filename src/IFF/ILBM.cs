@@ -28,6 +28,8 @@ namespace IFF
 			private int Width, Height, BitsPerPixel;
 			private bool IsCompressed;
 			private Mask MaskType;
+			// Set for a PBM file, whose body holds a byte a pixel instead of bitplanes.
+			internal bool IsChunky;
 			private readonly uint[] palette = new uint[256];
 			internal byte[] colormap;
 
@@ -120,7 +122,16 @@ namespace IFF
 				b.Palette = pal;
 
 				byte[] body = br.ReadBytes(size);
-				ReadPixels2(br, body, b);
+				try
+				{
+					ReadPixels2(br, body, b);
+				}
+				catch
+				{
+					// A body that cannot be decoded gives no bitmap, so this one is released.
+					b.Dispose();
+					throw;
+				}
 
 				return b;
 			}
@@ -128,43 +139,65 @@ namespace IFF
 			public void ReadPixels2(BinaryReader br, byte[] body, Bitmap bm)
 			{
 				//Get the number of bytes / row
-				int bytesPerRow = ((Width + 7) / 8) * BitsPerPixel;
-				if (bytesPerRow % 2 != 0) bytesPerRow++;
+				// Each plane row is padded to a whole 16-bit word, and a masked image stores a mask
+				// plane row after the colour planes of each row. A PBM row is a byte a pixel,
+				// padded to an even length.
+				int planeRowBytes = ((Width + 15) / 16) * 2;
+				int planes = BitsPerPixel + ((MaskType == Mask.Masked) ? 1 : 0);
+				int bytesPerRow = IsChunky ? Width + Width % 2 : planeRowBytes * planes;
 
 				//Uncompress bitmap, buffer is filled for width of image
 				byte[] buffer = (IsCompressed) ? Decompress(br, bytesPerRow * Height, body) : body;
 
-				//Get bitarray from bitmap
-				BitArray b = new BitArray(buffer);
-				// BitArray indexes each byte least-significant bit first, but the loop below reads
-				// b in order as leftmost pixel first.
-				Scorpion.Function.ReverseBitOrder(b);
-
-				BitArray[] bits = new BitArray[BitsPerPixel];
-
 				byte[] buffer2 = new byte[Width * Height];
 
-				int c = 0;
-				// Interleaved planes: each row holds BitsPerPixel plane rows of Width bits, and
-				// plane j sets bit j of each pixel's palette index.
-				for (int i = 0; i < Height; i++)
+				if (IsChunky)
 				{
-					for (int j = 0; j < BitsPerPixel; j++)
+					for (int i = 0; i < Height; i++)
 					{
-						for (int k = 0; k < Width; k++)
+						Array.Copy(buffer, i * bytesPerRow, buffer2, i * Width, Width);
+					}
+				}
+				else
+				{
+					//Get bitarray from bitmap
+					BitArray b = new BitArray(buffer);
+					// BitArray indexes each byte least-significant bit first, but the loop below reads
+					// b in order as leftmost pixel first.
+					Scorpion.Function.ReverseBitOrder(b);
+
+					BitArray[] bits = new BitArray[BitsPerPixel];
+
+					int c = 0;
+					// Interleaved planes: each row holds BitsPerPixel plane rows of Width bits, and
+					// plane j sets bit j of each pixel's palette index.
+					for (int i = 0; i < Height; i++)
+					{
+						for (int j = 0; j < BitsPerPixel; j++)
 						{
-							if (b[c])
+							for (int k = 0; k < Width; k++)
 							{
-								buffer2[k + i * Width] = (byte)(((int)buffer2[k + i * Width]) | (1 << j));
+								if (b[c])
+								{
+									buffer2[k + i * Width] = (byte)(((int)buffer2[k + i * Width]) | (1 << j));
+								}
+								c++;
 							}
-							c++;
+							// Skips the padding bits at the end of the plane row.
+							c += planeRowBytes * 8 - Width;
 						}
+						// Skips the mask plane row, if any.
+						c += (planes - BitsPerPixel) * planeRowBytes * 8;
 					}
 				}
 
 
 				BitmapData bmData = bm.LockBits(new Rectangle(0, 0, Width, Height), ImageLockMode.WriteOnly, bm.PixelFormat);
-				Marshal.Copy(buffer2, 0, bmData.Scan0, buffer2.Length);
+				// Copied a row at a time, since each locked row is padded to the stride.
+				for (int i = 0; i < Height; i++)
+				{
+					Marshal.Copy(buffer2, i * Width, bmData.Scan0 + i * bmData.Stride, Width);
+				}
 				bm.UnlockBits(bmData);
 			}
 
@@ -249,6 +282,7 @@ namespace IFF
 					byte[] type = br.ReadBytes(4);
 					if (CheckID(type, PBM_ID) || CheckID(type, ILBM_ID))
 					{
+						data.IsChunky = CheckID(type, PBM_ID);
 						//Look for the BMHD Chunk
 						while (br.BaseStream.Position < br.BaseStream.Length - 1)
 						{
@@ -267,9 +301,9 @@ namespace IFF
 							{
 								data.colormap = br.ReadBytes(size);
 							}
-							// Always resumes at the end of the chunk, however much the handler
-							// read.
-							br.BaseStream.Seek(pos + size, System.IO.SeekOrigin.Begin);
+							// Always resumes at the end of the chunk and its pad byte, if the
+							// length is odd, however much the handler read.
+							br.BaseStream.Seek(pos + size + size % 2, System.IO.SeekOrigin.Begin);
 						}
 					}
 				}

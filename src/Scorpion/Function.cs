@@ -377,11 +377,11 @@ namespace Scorpion
       BitArray bitArray = new BitArray((width * height) * paletteDepth);
       if (bitmap.PixelFormat == PixelFormat.Format8bppIndexed)
       {
-        // This assumes the locked stride equals bitmap.Width, so there are no row-padding bytes;
-        // the index is read as x + y*Width.
-        byte[] bitmapIndexes = new byte[bitmap.Width * bitmap.Height];
+        // Each locked row takes Stride bytes, row padding included, so the index is read as
+        // x + y*Stride.
         BitmapData bmpData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height),
                                             ImageLockMode.ReadOnly, bitmap.PixelFormat);
+        byte[] bitmapIndexes = new byte[bmpData.Stride * bitmap.Height];
         Marshal.Copy(bmpData.Scan0, bitmapIndexes, 0, bitmapIndexes.Length);
         bitmap.UnlockBits(bmpData);
         for (int y = 0; y < height; y++)
@@ -394,7 +394,7 @@ namespace Scorpion
               {
                 // Indexed pixels use the raw bitmap index directly, so the palette argument only
                 // sets the plane count here and no colour matching is done.
-                byte colorIndex = bitmapIndexes[x + (y * bitmap.Width)];
+                byte colorIndex = bitmapIndexes[x + (y * bmpData.Stride)];
                 if ((colorIndex & (1 << (paletteLayer))) > 0)
                   bitArray[k] = true;
               }

@@ -171,9 +171,9 @@ namespace Scorpion
 						VM_Command_Choice vmCommandChoice = new VM_Command_Choice(condition);
 						vmOffset += vmCommandChoice.Length;
 
-						// Splits at every '-' or '>' character; the first piece is the text and
-						// the second is the divert target.
-						string[] choiceData = parsedLine.Split(new[] { '-', '>' }).Where(p => !string.IsNullOrEmpty(p)).ToArray();
+						// Splits at the first "->"; the first piece is the text and the rest is
+						// the divert, which may itself be a tunnel ("knot ->") or a bare "->".
+						string[] choiceData = parsedLine.Split(new[] { "->" }, 2, StringSplitOptions.None);
 						
 						parsedLine = choiceData[0];
 						string choiceDivert = choiceData[1];
@@ -221,7 +221,7 @@ namespace Scorpion
 						if (!dialogueData[0].Contains(" ")) //space indicates narrative
 						{
 							characterCode = dialogueData[0].ToLower().Trim();
-							parsedLine = parsedLine.Substring(characterCode.Length + 1).Trim();
+							parsedLine = parsedLine.Substring(dialogueData[0].Length + 1).Trim();
 						}
 					}
 

@@ -53,6 +53,10 @@ namespace Scorpion.Tests
                     Assert.Contains(Color.Lime.ToArgb(), entries);
                     Assert.Contains(Color.Blue.ToArgb(), entries);
                 }
+
+                // Read as a tile sheet, the slot after the last sprite is filled black within the sheet.
+                using (var sheet = new Scorpion.Import.AMSP(run.Path_("hero.abk"), true).TileMap)
+                    Assert.Equal(Color.Black.ToArgb(), sheet.GetPixel(16, 1).ToArgb());
             }
         }
     }

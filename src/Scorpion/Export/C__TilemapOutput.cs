@@ -205,7 +205,7 @@ namespace Scorpion.Export
 
                     int fgid = FGTileMap[x, y];
                     if (!layerDictTilemaps.ContainsKey(fgid))
-                        layerDictTilemaps.Add(fgid, layerDictTilemaps.Count + 1);
+                        layerDictTilemaps.Add(fgid, layerDictTilemaps.Count);
 
                 }
             }

@@ -69,6 +69,7 @@ namespace Scorpion.Export
                     Image.SetPixel(px, py, bmImg.GetPixel(px + offsetX, py + offsetY));
                 }
             }
+            bmImg.Dispose();
 
             ImageID = GameImage.Parse(Image, OutputProject.Instance.ProjectPalette);
         }
@@ -503,9 +504,11 @@ namespace Scorpion.Export
         {
             get
             {
-                var file = (Bitmap)Image.FromFile(Program.ImportFolder + SourceImage);
                 List<Color> pal = new List<Color>();
-                Function.SetPalette(pal, file);
+                using (var file = (Bitmap)Image.FromFile(Program.ImportFolder + SourceImage))
+                {
+                    Function.SetPalette(pal, file);
+                }
                 return pal;
             }
         }

@@ -47,9 +47,8 @@ namespace Scorpion.Export
             // Numeric ids follow registration order, so the first knot gets 0.
             NumericID = OutputProject.Instance.VM_Knots.Count;
             Offset = offset;
-            // The key is the id as given, not lowercased, so TryGetOffset only finds ids
-            // registered in lowercase.
-            OutputProject.Instance.VM_Knots[id] = this;
+            // The key is normalized as TryGetOffset normalizes the id it looks up.
+            OutputProject.Instance.VM_Knots[id.Trim().ToLower()] = this;
         }
     }
 }

@@ -131,11 +131,12 @@ namespace Scorpion.Import
             if (readTiles)
             {
                 // Uses the last sprite's width and height, so the sheet layout assumes all sprites
-                // are the same size.
+                // are the same size. The 16x16 corner is cut to the slot's height, so sprites
+                // under 16 pixels tall keep it inside the sheet.
                 var cornerX = (NumOfTiles % 16) * width;
                 var cornerY = (NumOfTiles / 16) * height;
                 for (int i = 0; i < 16; i++)
-                    for (int j = 0; j < 16; j++)
+                    for (int j = 0; j < Math.Min(16, height); j++)
                     {
                         TileMap.SetPixel(i + cornerX, j + cornerY, Color.Black);
                     }

@@ -38,6 +38,7 @@ namespace Scorpion.Import
                     layer[x, y] = GetTile(bm, x, y) + 1;
                 }
             }
+            bm.Dispose();
 
             string sLayer0 = "";
             for (int y = 0; y < Height; y++)
@@ -109,6 +110,7 @@ namespace Scorpion.Import
             }
 
             tilesBM.Save(ProjectName + "/maps/tiles.png", ImageFormat.Png);
+            tilesBM.Dispose();
             File.WriteAllText(ProjectName + "/maps/map.tmx", map);
 
             ExportBlockPalette(ProjectName);
@@ -221,6 +223,7 @@ namespace Scorpion.Import
             System.Runtime.InteropServices.Marshal.Copy(columnPixels, 0, bitmapData.Scan0, columnPixels.Length);
             tempImage.UnlockBits(bitmapData);
             tempImage.Save(projectPath + "/project_palette.png");
+            tempImage.Dispose();
         }
     }
 }
