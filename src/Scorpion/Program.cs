@@ -114,7 +114,10 @@ namespace Scorpion
 
                 // The project palette is loaded before any line is parsed, because images, levels
                 // and animations below use it.
-                Function.SetPalette(OutputProject.Instance.ProjectPalette, new Bitmap(ImportFolder + "project_palette.png"));
+                using (Bitmap projectPalette = new Bitmap(ImportFolder + "project_palette.png"))
+                {
+                    Function.SetPalette(OutputProject.Instance.ProjectPalette, projectPalette);
+                }
 
                 IEnumerable<string> raw = File.ReadLines(ImportFolder + "project.txt");
 
@@ -139,6 +142,7 @@ namespace Scorpion
                 // the file.
                 foreach (string r in raw)
                 {
+                    lineNumber++;
                     try
                     {
                         if (string.IsNullOrEmpty(r))
@@ -276,7 +280,10 @@ namespace Scorpion
                                             // appear before talkpad_font, talkpad_choiceindicator
                                             // and talkpad_fireindicator, which read
                                             // TalkpadPalette.
-                                            Function.SetPalette(OutputProject.Instance.TalkpadPalette, new Bitmap(ImportFolder + value));
+                                            using (Bitmap talkpadBitmap = new Bitmap(ImportFolder + value))
+                                            {
+                                                Function.SetPalette(OutputProject.Instance.TalkpadPalette, talkpadBitmap);
+                                            }
                                             break;
                                         case "framewait":
                                             // Actor speeds and accelerations are multiplied by
@@ -285,8 +292,10 @@ namespace Scorpion
                                             OutputProject.Instance.FrameWait = Int32.Parse(value);
                                             break;
                                         case "talkpad_font":
-                                            Bitmap talkpadFontBitmap = new Bitmap(ImportFolder + value);
-                                            LoadTalkpadFont(talkpadFontBitmap, OutputProject.Instance.TalkpadPalette);
+                                            using (Bitmap talkpadFontBitmap = new Bitmap(ImportFolder + value))
+                                            {
+                                                LoadTalkpadFont(talkpadFontBitmap, OutputProject.Instance.TalkpadPalette);
+                                            }
                                             break;
                                         case "talkpad_textx":
                                             OutputProject.Instance.Talkpad_TextX = Int32.Parse(value);
@@ -538,7 +547,10 @@ namespace Scorpion
                                             // Maps is looked up by this level's name, so the
                                             // level's source line has to come before its palette
                                             // line.
-                                            Function.SetPalette(OutputProject.Instance.Maps[thisLevel].OverridePalette, new Bitmap(ImportFolder + value));
+                                            using (Bitmap levelPalette = new Bitmap(ImportFolder + value))
+                                            {
+                                                Function.SetPalette(OutputProject.Instance.Maps[thisLevel].OverridePalette, levelPalette);
+                                            }
                                             break;
                                     }
                                     break;
@@ -548,7 +560,10 @@ namespace Scorpion
                                     if (key == "palette")
                                     {
                                         animPalette = new List<Color>();
-                                        Function.SetPalette(animPalette, new Bitmap(ImportFolder + value));
+                                        using (Bitmap animPaletteBitmap = new Bitmap(ImportFolder + value))
+                                        {
+                                            Function.SetPalette(animPalette, animPaletteBitmap);
+                                        }
                                     }
 
                                     if (key.StartsWith("image"))
@@ -573,7 +588,10 @@ namespace Scorpion
                                             break;
                                         case "palette":
                                             thisNumberFont.Palette = new List<Color>();
-                                            Function.SetPalette(thisNumberFont.Palette, new Bitmap(ImportFolder + value));
+                                            using (Bitmap numberFontPalette = new Bitmap(ImportFolder + value))
+                                            {
+                                                Function.SetPalette(thisNumberFont.Palette, numberFontPalette);
+                                            }
                                             break;
                                     }
                                     break;
@@ -653,7 +671,10 @@ namespace Scorpion
 
                                                 List<Color> gamePanelPalette = new List<Color>();
 
-                                                Function.SetPalette(gamePanelPalette, new Bitmap(ImportFolder + thisPanel.SourceImage));
+                                                using (Bitmap panelSource = new Bitmap(ImportFolder + thisPanel.SourceImage))
+                                                {
+                                                    Function.SetPalette(gamePanelPalette, panelSource);
+                                                }
                                                 thisPanel.Icon = GameImage.Parse(value, gamePanelPalette);
                                             }
                                             else
@@ -697,13 +718,12 @@ namespace Scorpion
                                     break;
                             }
                         }
-
-                        lineNumber++;
                     }
                     catch (Exception e)
                     {
-                        // The raw line is wrapped with the number of lines handled so far, and the
-                        // original exception is kept as the inner exception.
+                        // The raw line is wrapped with its line number in the file, counting blank
+                        // and comment lines, and the original exception is kept as the inner
+                        // exception.
                         throw new Exception("Fatal error parsing " + r + " on line " + lineNumber, e);
                     }
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Scorpion.Tests
@@ -45,6 +46,17 @@ namespace Scorpion.Tests
                 // The blank variable, score = 5, met = false.
                 Assert.Equal(new[] { 3, 0, 5, 0 }, new[] { Word(vm, 0), Word(vm, 2), Word(vm, 4), Word(vm, 6) });
                 Assert.Contains("VM Length: ", output);
+                Assert.Contains("Bye-bye", System.Text.Encoding.ASCII.GetString(vm));
+
+                // The one foreground tile gets index 1 of the two foreground indices, in the padded map.
+                byte[] map = File.ReadAllBytes(run.Path_("out/data/1.map"));
+                Assert.Equal(2, Word(map, 12));
+                Assert.Equal(1, map[14 + 2 + 4 * Word(map, 14) + 4 * 16 + 6]);
+
+                // The panel is 18 pixels wide: its second row's plane 1 holds 18 set bits, padded to 32.
+                byte[] img = File.ReadAllBytes(run.Path_("out/data/1.img"));
+                int row = 6 + 2 + 4 * Word(img, 6) + 4 * Word(img, 4);
+                Assert.Equal(new byte[] { 0xFF, 0xFF, 0xC0, 0 }, img.Skip(row + 4).Take(4));
             }
         }
 
@@ -86,7 +98,7 @@ namespace Scorpion.Tests
 
                 string output = run.Run("", "game");
 
-                Assert.Contains("Fatal error parsing bogus=1 on line 3", output);
+                Assert.Contains("Fatal error parsing bogus=1 on line 4", output);
                 Assert.Contains("Unknown project key bogus", output);
                 Assert.DoesNotContain("Success.", output);
             }

@@ -58,7 +58,7 @@ VAR met = false
 ~ score = score + 1
 }
 hero: Hello there
-+ Bye -> end
++ Bye-bye -> end
 + {met == 0} Again -> meet
 -> end
 ";
@@ -71,6 +71,7 @@ hero: Hello there
   <tile id=""3"" type=""actor""><properties><property name=""name"" value=""hero""/></properties></tile>
  </tileset>
  <layer name=""map"" width=""2"" height=""2""><data encoding=""csv"">1,2,2,1</data></layer>
+ <layer name=""foreground"" width=""2"" height=""2""><data encoding=""csv"">0,2,0,0</data></layer>
  <layer name=""objects"" width=""2"" height=""2""><data encoding=""csv"">0,3,4,0</data></layer>
  <objectgroup name=""events"">
   <object id=""1"" type=""dialogue"" x=""0"" y=""0"" width=""16"" height=""16""><properties><property name=""divert"" value=""meet""/></properties></object>
@@ -85,7 +86,7 @@ hero: Hello there
             run.Write("game/maps/town.tmx", Map);
             run.Png("game/project_palette.png", 16, 16, Palette, (x, y) => 0);
             run.Png("game/talkpad.png", 32, 8, Palette, (x, y) => x % 2);
-            run.Png("game/panel.png", 32, 8, Palette, (x, y) => 2);
+            run.Png("game/panel.png", 18, 8, Palette, (x, y) => 2);
             run.Png("game/sprites/a.png", 16, 16, Palette, (x, y) => 2);
             run.Png("game/sprites/b.png", 16, 16, Palette, (x, y) => 3);
             run.Png("game/blocks.png", 32, 16, Palette, (x, y) => x < 16 ? 1 : 4);
