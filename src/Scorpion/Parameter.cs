@@ -307,10 +307,11 @@ namespace Scorpion
                 // Для float и double заменяем разделители дробной части на разделитель текущей культуры.
                 if ((typeof(T) == typeof(float)) || (typeof(T) == typeof(double)))
                 {
-                    // Both '.' and ',' become the current UI culture's decimal separator, so "1,5"
-                    // and "1.5" parse alike. Text with a thousands separator, such as "1,000.5",
-                    // ends up with two separators and fails to convert.
-                    value = value.Replace(".", CultureInfo.CurrentUICulture.NumberFormat.NumberDecimalSeparator).Replace(",", CultureInfo.CurrentUICulture.NumberFormat.NumberDecimalSeparator);
+                    // Both '.' and ',' become the current culture's decimal separator, the one that
+                    // Convert.ChangeType parses with, so "1,5" and "1.5" parse alike. Text with a
+                    // thousands separator, such as "1,000.5", ends up with two separators and fails
+                    // to convert.
+                    value = value.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator).Replace(",", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                 }
 
                 // Starting from the current value means unconvertible input writes the existing

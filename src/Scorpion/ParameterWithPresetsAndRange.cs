@@ -27,8 +27,8 @@ namespace Scorpion {
             // instance duplicates the presets.
             if (navigator.MoveToChild("PresetValues", string.Empty)) {
                 if (navigator.MoveToChild("PresetValue", string.Empty)) {
-                    // The loop uses MoveToNext without a name, so every sibling element after the
-                    // first PresetValue is read as a preset, whatever its name.
+                    // The loop moves on to the next PresetValue sibling only, so comments and other
+                    // nodes among the presets are passed over.
                     do {
                         var parameter = new NamedValue<T>(this);
 
@@ -50,7 +50,7 @@ namespace Scorpion {
                         }
 
                         PresetValues.Add(parameter);
-                    } while (navigator.MoveToNext());
+                    } while (navigator.MoveToNext("PresetValue", string.Empty));
 
                     navigator.MoveToParent();
                 }

@@ -73,13 +73,14 @@ namespace Scorpion {
         /// matter.
         /// </summary>
         protected virtual void LoadRangeMetaData(XPathNavigator navigator) {
+            // Enum bounds are read by name or number, since ValueAs cannot convert to an enum.
             if (navigator.MoveToChild("Minimum", string.Empty)) {
-                Minimum = (T)navigator.ValueAs(typeof(T));
+                Minimum = typeof(T).IsEnum ? (T)Enum.Parse(typeof(T), navigator.Value) : (T)navigator.ValueAs(typeof(T));
                 navigator.MoveToParent();
             }
 
             if (navigator.MoveToChild("Maximum", string.Empty)) {
-                Maximum = (T)navigator.ValueAs(typeof(T));
+                Maximum = typeof(T).IsEnum ? (T)Enum.Parse(typeof(T), navigator.Value) : (T)navigator.ValueAs(typeof(T));
                 navigator.MoveToParent();
             }
 

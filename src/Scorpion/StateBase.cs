@@ -152,7 +152,7 @@ namespace Scorpion
 				// by zero, and a ratio of zero or less is reported as 0.
 				var RP1 = (float) raw0 / (float)(short.MaxValue - raw0);
 				if (RP1>0)
-					Temperature = configuration.B0 / (float)Math.Log(RP1 / configuration.RP0) - 272.15f;
+					Temperature = configuration.B0 / (float)Math.Log(RP1 / configuration.RP0) - 273.15f;
 				else 
 					Temperature = 0;
 			}
@@ -168,7 +168,7 @@ namespace Scorpion
 			{
 				var RP2 = (float) raw1 / (float)(short.MaxValue-raw1);
 				if (RP2>0)
-					MotorTemperature = configuration.B1 / (float) Math.Log(RP2/ configuration.RP1) - 272.15f;
+					MotorTemperature = configuration.B1 / (float) Math.Log(RP2/ configuration.RP1) - 273.15f;
 				else
 					MotorTemperature = 0;
 			}

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace Scorpion.Tests
@@ -29,6 +31,13 @@ namespace Scorpion.Tests
             Assert.Equal(0f, state.Temperature);
             Assert.Equal(80.1f, state.LogFullness);
             Assert.True(state.IsLogFilled);
+
+            // Both thermistors at a ratio of 16384 / 16383: 3950 / ln(1.00006 / 10) kelvin, in Celsius.
+            BitConverter.GetBytes((short)16384).CopyTo(data, 10);
+            BitConverter.GetBytes((short)16384).CopyTo(data, 12);
+            state.FromBinary(Bench.Factory(), data);
+            Assert.Equal(-1988.7f, state.Temperature);
+            Assert.Equal(-1988.7f, state.MotorTemperature);
             Assert.Throws<ArgumentException>(() => state.FromBinary(Bench.Factory(), new byte[15]));
         }
 
@@ -56,6 +65,27 @@ namespace Scorpion.Tests
             Assert.Equal(37.5f, copy.tbl_fwd_curve_coef[50], 2);
             Assert.False(copy.IsModified);
             Assert.Throws<ArgumentException>(() => Configuration.FromBinary(new byte[597]));
+        }
+
+        [Fact]
+        public void AFormattedNumberIsReadInTheCultureItIsShownIn()
+        {
+            using (new Bench())
+            {
+                CultureInfo culture = Thread.CurrentThread.CurrentCulture, uiCulture = Thread.CurrentThread.CurrentUICulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+                try
+                {
+                    ControllerManager.ConfigurationDescriptor.thrtl_rvs_max_val_fr16.FormattedValue = "0.25";
+                    Assert.Equal(0.25f, ControllerManager.ConfigurationDescriptor.thrtl_rvs_max_val_fr16.Value, 3);
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                    Thread.CurrentThread.CurrentUICulture = uiCulture;
+                }
+            }
         }
 
         [Fact]

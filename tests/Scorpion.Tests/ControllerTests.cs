@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -160,6 +161,19 @@ namespace Scorpion.Tests
                 Assert.Equal(new ulong[] { 10, 20, 30 }, bench.Controller.Log.Select(i => i.Rpm));
                 Assert.Equal(new ulong[] { 10, 30 }, bench.Controller.LogEx.Filters.Select(i => i.Rpm));
                 Assert.Equal(3m, progress.Last().Value);
+
+                // Several series in one chart are each scaled to their largest value over the range
+                // (over a copy of the log: Mono's dispatcher lacks what a chart's change handler calls).
+                var log = new ReadOnlyObservableCollection<LogItem>(new ObservableCollection<LogItem>(bench.Controller.Log));
+                var rpm = new D3Charts.LogChartData(log, D3Charts.ValueConverter.Time, D3Charts.ValueConverter.Rpm, System.Windows.Threading.Dispatcher.CurrentDispatcher) { YNormalize = true }.GetEnumerator(null);
+                var point = new System.Windows.Point();
+                var normalized = new List<double>();
+                while (rpm.MoveNext())
+                {
+                    rpm.GetCurrent(ref point);
+                    normalized.Add(Math.Round(point.Y));
+                }
+                Assert.Equal(new double[] { 33, 67, 100 }, normalized);
 
                 await bench.Controller.ClearLogAsync(false);
 

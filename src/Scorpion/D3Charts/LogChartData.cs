@@ -191,11 +191,25 @@ namespace Scorpion.D3Charts
 			// Copies the source first, so later additions to the collection do not affect an
 			// enumeration already in progress. Skip(n1).Take(n2 - n1) with n1 = 10, n2 = 20 yields
 			// items 10..19; with the default n2 the whole tail is taken.
-			_enumerator = data.Source
+			List<LogItem> items = data.Source
 				.ToList()
 				.Skip(n1)
 				.Take(n2 - n1)
-				.GetEnumerator();
+				.ToList();
+			_enumerator = items.GetEnumerator();
+			// Normalization divides by the maximum, so the ranges are widened over all items before
+			// the first point is given.
+			if ((data.XNormalize || data.YNormalize) && items.Count > 0)
+			{
+				double zeroPoint = data.XConverter.Convert(items[0]);
+				foreach (LogItem item in items)
+				{
+					if (data.XConverter.Convert(item) - zeroPoint > data.XMax)
+						data.XMax = data.XConverter.Convert(item) - zeroPoint;
+					if (data.YConverter.Convert(item) > data.YMax)
+						data.YMax = data.YConverter.Convert(item);
+				}
+			}
 		}
 
 		/// <summary>Switches to the next LogItem</summary>
@@ -223,15 +237,15 @@ namespace Scorpion.D3Charts
 				_data.XMax = valueX;
 			if (valueX < _data.XMin)
 				_data.XMin = valueX;
-			// Normalization divides by the maximum seen so far, not the final one, so early points
-			// can exceed 100 and XMax = 0 gives NaN or infinity.
-			if (_data.XNormalize)
+			// Normalization divides by the maximum over all items, widened in the constructor; a
+			// maximum of 0 leaves the value as it is instead of giving NaN or infinity.
+			if (_data.XNormalize && _data.XMax != 0)
 				valueX = valueX/_data.XMax*100.0;
 			if (valueY > _data.YMax)
 				_data.YMax = valueY;
 			if (valueY < _data.YMin)
 				_data.YMin = valueY;
-			if (_data.YNormalize)
+			if (_data.YNormalize && _data.YMax != 0)
 				valueY = valueY/_data.YMax*100.0;
 			// A Boundary of ymax, ymin, xmax or xmin replaces that coordinate with the running
 			// extreme, drawing a limit line; other strings are ignored.
