@@ -108,7 +108,8 @@ namespace Scorpion
                         LogItem record = loggedRecords[i];
                         // Column order and formats must match the parser in LoadFromCsv. Invariant
                         // culture keeps the decimal separator a dot, so numbers never add extra
-                        // commas; flags are written as plain byte numbers.
+                        // commas; flags are written as plain byte numbers. The note is quoted, its
+                        // quotes doubled, so commas and line breaks in it stay in its column.
                         await sw.WriteLineAsync(String.Format("{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10}",
                             record.Time.TotalMilliseconds.ToString(CultureInfo.InvariantCulture),
                             (byte)record.ResetCauses,
@@ -120,7 +121,7 @@ namespace Scorpion
                             record.Temperature.ToString(CultureInfo.InvariantCulture),
                             record.MotorTemperature.ToString(CultureInfo.InvariantCulture),
                             record.Rpm,
-                            record.Note));
+                            "\"" + (record.Note ?? String.Empty).Replace("\"", "\"\"") + "\""));
 
                         // Range is 0..Length-1, so with 5 records the last report is 4 of 4. With
                         // no records nothing is reported and only the header is written.
@@ -149,44 +150,57 @@ namespace Scorpion
             dialog.SetAction(async (progress, cancellationToken) =>
             {
                 // Notifications stay suspended while rows are added, so bound views refresh once
-                // at the end instead of per row.
+                // at the end instead of per row, and also when the load fails.
                 items.SuspendCollectionChanged();
-                using (StreamReader sr = new StreamReader(File.OpenRead(filePath)))
+                try
                 {
-                    sr.ReadLine();// skip header
-                    // Rows are appended to whatever items already holds; nothing is cleared first.
-                    while (!sr.EndOfStream)
+                    using (StreamReader sr = new StreamReader(File.OpenRead(filePath)))
                     {
-                        string str = await sr.ReadLineAsync();
-
-                        string[] values = str.Split(',');
-                        // Lines with fewer than 10 fields are skipped silently. The Note column is
-                        // optional; anything past index 10 is ignored.
-                        if (values.Length >= 10)
+                        sr.ReadLine();// skip header
+                        // Rows are appended to whatever items already holds; nothing is cleared first.
+                        while (!sr.EndOfStream)
                         {
-                            items.Add(new LogItem
-                            {
-                                Time = TimeSpan.FromMilliseconds(double.Parse(values[0], CultureInfo.InvariantCulture)),
-                                ResetCauses = (ResetCause)((byte)Int32.Parse(values[1])),
-                                Errors = (ControllerError)((byte)Int32.Parse(values[2])),
-                                Mode = (WorkingMode)((byte)Int32.Parse(values[3])),
-                                Throttle = float.Parse(values[4], CultureInfo.InvariantCulture),
-                                VoltageInput = float.Parse(values[5], CultureInfo.InvariantCulture),
-                                Current = float.Parse(values[6], CultureInfo.InvariantCulture),
-                                Temperature = float.Parse(values[7], CultureInfo.InvariantCulture),
-                                MotorTemperature = float.Parse(values[8], CultureInfo.InvariantCulture),
-                                Rpm = UInt64.Parse(values[9], CultureInfo.InvariantCulture),
-                                Note = values.Length == 10 ? String.Empty : values[10]
-                            });
+                            string str = await sr.ReadLineAsync();
 
-                            // Cancellation is only checked after a row is added, so skipped lines
-                            // never stop the loop.
-                            if (cancellationToken.IsCancellationRequested)
-                                break;
+                            string[] values = str.Split(new[] { ',' }, 11);
+                            // Lines with fewer than 10 fields are skipped silently. The Note column is
+                            // optional and takes the rest of the line; a quoted note goes on over the
+                            // next lines up to its closing quote, and its doubled quotes stand for one.
+                            if (values.Length >= 10)
+                            {
+                                string note = values.Length == 10 ? String.Empty : values[10];
+                                while (note.StartsWith("\"") && note.Count(c => c == '"') % 2 != 0 && !sr.EndOfStream)
+                                    note += Environment.NewLine + await sr.ReadLineAsync();
+                                if (note.StartsWith("\""))
+                                    note = note.Substring(1, note.Length - 2).Replace("\"\"", "\"");
+
+                                items.Add(new LogItem
+                                {
+                                    Time = TimeSpan.FromMilliseconds(double.Parse(values[0], CultureInfo.InvariantCulture)),
+                                    ResetCauses = (ResetCause)((byte)Int32.Parse(values[1])),
+                                    Errors = (ControllerError)((byte)Int32.Parse(values[2])),
+                                    Mode = (WorkingMode)((byte)Int32.Parse(values[3])),
+                                    Throttle = float.Parse(values[4], CultureInfo.InvariantCulture),
+                                    VoltageInput = float.Parse(values[5], CultureInfo.InvariantCulture),
+                                    Current = float.Parse(values[6], CultureInfo.InvariantCulture),
+                                    Temperature = float.Parse(values[7], CultureInfo.InvariantCulture),
+                                    MotorTemperature = float.Parse(values[8], CultureInfo.InvariantCulture),
+                                    Rpm = UInt64.Parse(values[9], CultureInfo.InvariantCulture),
+                                    Note = note
+                                });
+
+                                // Cancellation is only checked after a row is added, so skipped lines
+                                // never stop the loop.
+                                if (cancellationToken.IsCancellationRequested)
+                                    break;
+                            }
                         }
                     }
                 }
-                items.ResumeCollectionChanged();
+                finally
+                {
+                    items.ResumeCollectionChanged();
+                }
             }, Properties.Resources.LoadingLog, Properties.Resources.LogLoaded, Properties.Resources.LoadingLogFailure);
             dialog.ShowDialog();
         }

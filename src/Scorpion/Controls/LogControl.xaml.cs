@@ -188,8 +188,8 @@ namespace Scorpion.Controls
             // -100..100 on Y.
             if (isCheckBoxCountMoreThanOne)
                 inOneChart.Viewport.Visible = new DataRect(0, -100, 60000, 200);
-
-            inOneChart.FitToView();
+            else
+                inOneChart.FitToView();
         }
 
         private void bindCustomChartsSources(int n1 = 0, int n2 = int.MaxValue)
@@ -360,9 +360,9 @@ namespace Scorpion.Controls
                     // The mouse position is mapped through each chart's own transform, so every
                     // chart zooms around the same relative spot.
                     var center = e.GetPosition(plotter).ScreenToViewport(c.Viewport.Transform);
-                    // One wheel notch is Delta 120, so a single notch gives a factor of 1.2 and
-                    // two notches give 2.4.
-                    var factor = Math.Abs(-e.Delta/ 120.0) * 1.2;
+                    // One wheel notch is Delta 120, so a single notch gives a factor of 1.2, two
+                    // notches give 1.44 and part of a notch less than 1.2.
+                    var factor = Math.Pow(1.2, Math.Abs(-e.Delta/ 120.0));
 
                     // Wheel up has a positive Delta, so the factor is inverted and the zoom goes
                     // in. For example, one notch up gives 1 / 1.2, about 0.83.

@@ -302,11 +302,11 @@ namespace Scorpion.Controls
             var mp = e.GetPosition(main);
             var m = mp.ScreenToViewport(main.Viewport.Transform);
 
-            // Gives the scale for the visible size. One notch forward (Delta 120) gives 1 / 1.2 ≈
-            // 0.83, so the view shrinks and zooms in. One notch back (Delta -120) gives 1.2, so it
-            // zooms out. Two notches give 2.4 or its inverse. A Delta of 0 gives 0, which the code
-            // below reads as leaving the axis alone.
-            var zoomMultiplier = Math.Abs(-e.Delta / 120.0) * 1.2;
+            // Gives the scale for the visible size: 1.2 for each notch, raised to the number of
+            // notches. One notch forward (Delta 120) gives 1 / 1.2 ≈ 0.83, so the view shrinks and
+            // zooms in. One notch back (Delta -120) gives 1.2, so it zooms out. Two notches give
+            // 1.44 or its inverse, and part of a notch zooms less in the same direction.
+            var zoomMultiplier = Math.Pow(1.2, Math.Abs(-e.Delta / 120.0));
             if (-e.Delta < 0)
                 zoomMultiplier = 1.0 / zoomMultiplier;
 

@@ -24,10 +24,9 @@ namespace Scorpion.Controls
 			var os = Environment.OSVersion;             
 			if (os.Platform == PlatformID.Win32NT) 
 			{                 
-				// The Driver Test button only appears on Windows NT versions reporting major 6 or
-				// above and minor 2 or above; for example 6.1 stays hidden while 6.2 and 6.3 show
-				// it.
-				if ((os.Version.Major >= 6) && (os.Version.Minor >=2))
+				// The Driver Test button only appears on Windows NT versions reporting 6.2 or
+				// above; for example 6.1 stays hidden while 6.2, 6.3 and 10.0 show it.
+				if (os.Version >= new Version(6, 2))
 				{
 					this.vlinkButton.Visibility = Visibility.Visible;
             	} 

@@ -62,6 +62,7 @@ namespace Scorpion.Dialogs {
             // instead of lingering in the completed state.
             if(_cancellationTokenSource != null && _cancellationTokenSource.IsCancellationRequested) {
                 Close();
+                return;
             }
 
             this.waitingIcon.Visibility = Visibility.Collapsed;

@@ -22,9 +22,9 @@ namespace Scorpion.Controls.Configurations
             };
 
             DataContext = ControllerManager.ConfigurationDescriptor;
-            // Cleared so the toolbar does not inherit the descriptor; it gets the controller once
-            // ControllerChanged fires.
-            toolBar.DataContext = null;
+            // Set so the toolbar does not inherit the descriptor; it gets the current controller,
+            // if any, and a new one whenever ControllerChanged fires.
+            toolBar.DataContext = ControllerManager.Controller;
         }
 
         #region Обработка событий

@@ -23,9 +23,9 @@ namespace Scorpion.Controls.Configurations
                 };
 
             DataContext = ControllerManager.ConfigurationDescriptor;
-            // The toolbar gets no context until a controller is set, since the line above would
+            // The toolbar gets the current controller, or none, since the line above would
             // otherwise hand it the descriptor by inheritance.
-            toolBar.DataContext = null;
+            toolBar.DataContext = ControllerManager.Controller;
         }
 
         #region Обработка событий

@@ -23,9 +23,9 @@ namespace Scorpion.Controls.Configurations
             };
             
             DataContext = ControllerManager.ConfigurationDescriptor;
-            // The toolbar stays without a context until a controller exists, instead of inheriting
-            // the descriptor.
-            toolBar.DataContext = null;
+            // The toolbar gets the current controller, or none until one exists, instead of
+            // inheriting the descriptor.
+            toolBar.DataContext = ControllerManager.Controller;
         }
 
         #region Обработка событий

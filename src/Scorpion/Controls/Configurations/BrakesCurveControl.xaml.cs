@@ -21,9 +21,9 @@ namespace Scorpion.Controls.Configurations
             };
 
             DataContext = ControllerManager.ConfigurationDescriptor;
-            // Cleared so the toolbar does not inherit the descriptor before a controller is
-            // chosen.
-            toolBar.DataContext = null;
+            // Set to the current controller, or none, so the toolbar does not inherit the
+            // descriptor.
+            toolBar.DataContext = ControllerManager.Controller;
         }
 
         #region Обработка событий

@@ -24,7 +24,7 @@ namespace Scorpion.Controls.Configurations
             };
 
             DataContext = ControllerManager.ConfigurationDescriptor;
-            toolBar.DataContext = null;
+            toolBar.DataContext = ControllerManager.Controller;
             // The template list is read once here and again only after a save to file.
             templatesTable.ItemsSource = Templates.Template.SearchTemplates();
         }

@@ -268,8 +268,9 @@ namespace Scorpion.Controls.Configurations
 			control.buildCurve();
 
 			// A custom curve is rescaled by the ratio of the new norm to the old. For example, 100
-			// to 80 multiplies each point by 0.8. An old value of 0 divides by zero.
-			if (control.IsCustomCurve)
+			// to 80 multiplies each point by 0.8. From an old value of 0 there is no ratio, so the
+			// curve is kept as it is.
+			if (control.IsCustomCurve && (float) e.OldValue != 0)
 			{
 				float k = (float) e.NewValue/(float) e.OldValue;
 				control._customCurve.Curve.SetSource(control._customCurve.Curve.Select(i => i*k).ToArray());

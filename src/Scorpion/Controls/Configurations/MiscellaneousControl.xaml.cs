@@ -11,10 +11,10 @@ namespace Scorpion.Controls.Configurations
 			InitializeComponent();
 
 			// The toolbar binds to the current controller and is refreshed whenever it changes. It
-			// stays null until the first change.
+			// is null while no controller is open.
 			ControllerManager.ControllerChanged += (sender, args) => toolBar.DataContext = ControllerManager.Controller;
 			DataContext = ControllerManager.ConfigurationDescriptor;
-			toolBar.DataContext = null;
+			toolBar.DataContext = ControllerManager.Controller;
 		}
 
 		private void reloadButton_Click(object sender, RoutedEventArgs e)

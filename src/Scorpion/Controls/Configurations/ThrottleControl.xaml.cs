@@ -19,9 +19,9 @@ namespace Scorpion.Controls.Configurations
             };
 
             DataContext = ControllerManager.ConfigurationDescriptor;
-            // Cleared after the control's DataContext is set so that the toolbar does not inherit
-            // the configuration descriptor; it stays unbound until the first controller change.
-            this.toolBar.DataContext = null;
+            // Set after the control's DataContext so that the toolbar does not inherit the
+            // configuration descriptor; it gets the current controller, if any.
+            this.toolBar.DataContext = ControllerManager.Controller;
         }
 
         private void calibrationButton_Click(object sender, RoutedEventArgs e)

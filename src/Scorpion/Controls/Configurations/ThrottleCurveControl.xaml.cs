@@ -11,10 +11,10 @@ namespace Scorpion.Controls.Configurations
 			InitializeComponent();
 
 			// The toolbar binds to the connected controller while the rest binds to the
-			// descriptor. It starts as null until a controller is reported.
+			// descriptor. It starts with the current controller, null while none is open.
 			ControllerManager.ControllerChanged += (sender, args) => toolBar.DataContext = ControllerManager.Controller;
 			DataContext = ControllerManager.ConfigurationDescriptor;
-			toolBar.DataContext = null;
+			toolBar.DataContext = ControllerManager.Controller;
 		}
 
 		private void resetCurve_Click(object sender, RoutedEventArgs e)

@@ -18,9 +18,9 @@ namespace Scorpion.Controls.Configurations
             };
 
             DataContext = ControllerManager.ConfigurationDescriptor;
-            // The toolbar starts unbound instead of inheriting the configuration descriptor set
-            // just above.
-            this.toolBar.DataContext = null;
+            // The toolbar starts with the current controller, if any, instead of inheriting the
+            // configuration descriptor set just above.
+            this.toolBar.DataContext = ControllerManager.Controller;
         }
 
         private void reloadButton_Click(object sender, RoutedEventArgs e)
