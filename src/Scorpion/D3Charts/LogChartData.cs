@@ -204,10 +204,12 @@ namespace Scorpion.D3Charts
 				double zeroPoint = data.XConverter.Convert(items[0]);
 				foreach (LogItem item in items)
 				{
-					if (data.XConverter.Convert(item) - zeroPoint > data.XMax)
-						data.XMax = data.XConverter.Convert(item) - zeroPoint;
-					if (data.YConverter.Convert(item) > data.YMax)
-						data.YMax = data.YConverter.Convert(item);
+					double valueX = data.XConverter.Convert(item) - zeroPoint;
+					double valueY = data.YConverter.Convert(item);
+					if (valueX > data.XMax)
+						data.XMax = valueX;
+					if (valueY > data.YMax)
+						data.YMax = valueY;
 				}
 			}
 		}
