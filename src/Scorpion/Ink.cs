@@ -27,7 +27,7 @@ namespace Scorpion
 		{
 			string[] lines = File.ReadAllLines(filename);
 
-			vmOffset += new VM_Command_Simple(-1).Length;
+			vmOffset += new VM_Command_Simple(VM_Command.OPCODE_NOP).Length;
 
 			foreach (string line in lines)
 			{
@@ -67,15 +67,15 @@ namespace Scorpion
 						parsedLine = parsedLine.Substring(4);
 						// Only the first two pieces around "=" are used; with no value the
 						// variable starts at 0.
-						string[] valueData3 = parsedLine.Trim().ToLower().Split(Convert.ToChar("="));
-						string constantName = valueData3[0];
-						int constantValue = 0;
-						if (valueData3.Length > 1)
+						string[] variableData = parsedLine.Trim().ToLower().Split('=');
+						string variableName = variableData[0];
+						int variableValue = 0;
+						if (variableData.Length > 1)
 						{
-							constantValue = Function.ParseValue(valueData3[1]);
+							variableValue = Function.ParseValue(variableData[1]);
 						}
 
-						new VM_Variable(constantName, constantValue);
+						new VM_Variable(variableName, variableValue);
 						continue;
 					}
 
@@ -119,13 +119,13 @@ namespace Scorpion
 					// { } IF END
 					if (parsedLine == "}")
 					{
-						// The jump target is the offset of the Simple(-1) that follows. An
+						// The jump target is the offset of the no-op that follows. An
 						// unmatched "}" makes Last() throw on the empty stack.
-						VM_Command_If Iif = IfStack.Last();
-						Iif.DestinationOffset = vmOffset;
+						VM_Command_If closedIf = IfStack.Last();
+						closedIf.DestinationOffset = vmOffset;
 						IfStack.RemoveAt(IfStack.Count - 1);
 
-						vmOffset += new VM_Command_Simple(-1).Length;
+						vmOffset += new VM_Command_Simple(VM_Command.OPCODE_NOP).Length;
 						continue;
 					}
 
@@ -133,7 +133,7 @@ namespace Scorpion
 					if (parsedLine.StartsWith("~"))
 					{
 						// A line without "=" throws when setData[1] is read.
-						string[] setData = parsedLine.Substring(1).Split(Convert.ToChar("="));
+						string[] setData = parsedLine.Substring(1).Split('=');
 
 						setData[0] = setData[0].Trim().ToLower();
 						setData[1] = setData[1].Trim().ToLower();
@@ -162,10 +162,10 @@ namespace Scorpion
 
 						if (parsedLine.Contains("{") && parsedLine.Contains("}"))
 						{
-							string[] cData2 = Function.Split(parsedLine, "{");
-							string[] cData3 = Function.Split(cData2[1], "}");
-							condition = cData3[0].Trim();
-							parsedLine = (cData2[0] + cData3[1]).Trim();
+							string[] conditionStart = Function.Split(parsedLine, "{");
+							string[] conditionEnd = Function.Split(conditionStart[1], "}");
+							condition = conditionEnd[0].Trim();
+							parsedLine = (conditionStart[0] + conditionEnd[1]).Trim();
 						}
 
 						VM_Command_Choice vmCommandChoice = new VM_Command_Choice(condition);
@@ -217,7 +217,7 @@ namespace Scorpion
 					string characterCode = null;
 					if (parsedLine.Contains(":"))
 					{
-						string[] dialogueData = parsedLine.Split(Convert.ToChar(":"));
+						string[] dialogueData = parsedLine.Split(':');
 						if (!dialogueData[0].Contains(" ")) //space indicates narrative
 						{
 							characterCode = dialogueData[0].ToLower().Trim();
@@ -277,7 +277,7 @@ namespace Scorpion
 						if (lowerCaseParsedLine.StartsWith("<br>"))
 						{
 							parsedLine = parsedLine.Substring(4);
-							CharArray.Add(130);
+							CharArray.Add(VM_Command.CODE_LINEBREAK);
 							lineParsed = "";
 							lineParsedSize = 0;
 							lineNumber++;
@@ -291,27 +291,27 @@ namespace Scorpion
 						else if (lowerCaseParsedLine.StartsWith("<1>"))
 						{
 							parsedLine = parsedLine.Substring(3);
-							CharArray.Add(131);
+							CharArray.Add(VM_Command.CODE_WAIT1);
 						}
 						else if (lowerCaseParsedLine.StartsWith("<2>"))
 						{
 							parsedLine = parsedLine.Substring(3);
-							CharArray.Add(132);
+							CharArray.Add(VM_Command.CODE_WAIT2);
 						}
 						else if (lowerCaseParsedLine.StartsWith("<3>"))
 						{
 							parsedLine = parsedLine.Substring(3);
-							CharArray.Add(133);
+							CharArray.Add(VM_Command.CODE_WAIT3);
 						}
 						else if (lowerCaseParsedLine.StartsWith("<4>"))
 						{
 							parsedLine = parsedLine.Substring(3);
-							CharArray.Add(134);
+							CharArray.Add(VM_Command.CODE_WAIT4);
 						}
 						else if (lowerCaseParsedLine.StartsWith("<5>"))
 						{
 							parsedLine = parsedLine.Substring(3);
-							CharArray.Add(135);
+							CharArray.Add(VM_Command.CODE_WAIT5);
 						}
 						else
 						{
@@ -348,10 +348,10 @@ namespace Scorpion
 
 			}
 
-			// The closing Simple(0) is counted only when exactly one script is registered.
+			// The closing end divert is counted only when exactly one script is registered.
 			if (Program.InkScripts.Count == 1)
 			{
-				vmOffset += new VM_Command_Simple(0).Length;
+				vmOffset += new VM_Command_Simple(VM_Command.OPCODE_DIVERT_END).Length;
 			}
 
 			Console.WriteLine("VM Length: " + vmOffset + " bytes");
@@ -359,33 +359,33 @@ namespace Scorpion
 		}
 
 		/// <summary>
-		/// Returns the offset after the divert. A bare "-&gt;" emits Simple(5), "x -&gt;" a mode-4
-		/// divert, "end" Simple(0), "game" Simple(1), and any other target a mode-3 divert.
+		/// Returns the offset after the divert. A bare "-&gt;" emits a tunnel return, "x -&gt;" a
+		/// tunnel, "end" and "game" their simple diverts, and any other target a divert.
 		/// </summary>
 		private static int ParseDivert(int vmOffset, string divertKey)
 		{
 			divertKey = divertKey.Trim().ToLower();
 			if (divertKey == "->")
 			{
-				vmOffset += new VM_Command_Simple(5).Length;
+				vmOffset += new VM_Command_Simple(VM_Command.OPCODE_TUNNEL_RETURN).Length;
 			}
 			else if (divertKey.EndsWith("->"))
 			{
 				divertKey = divertKey.Substring(0, divertKey.Length - 2).Trim();
-				vmOffset += new VM_Command_Divert(vmOffset, divertKey, 4).Length;
+				vmOffset += new VM_Command_Divert(vmOffset, divertKey, VM_Command.OPCODE_TUNNEL).Length;
 			}
 			else
 			{
 				switch (divertKey)
 				{
 					case "end":
-						vmOffset += new VM_Command_Simple(0).Length;
+						vmOffset += new VM_Command_Simple(VM_Command.OPCODE_DIVERT_END).Length;
 						break;
 					case "game":
-						vmOffset += new VM_Command_Simple(1).Length;
+						vmOffset += new VM_Command_Simple(VM_Command.OPCODE_DIVERT_GAME).Length;
 						break;
 					default:
-						vmOffset += new VM_Command_Divert(vmOffset, divertKey, 3).Length;
+						vmOffset += new VM_Command_Divert(vmOffset, divertKey, VM_Command.OPCODE_DIVERT).Length;
 						break;
 				}
 			}

@@ -16,44 +16,43 @@ namespace Scorpion
             Console.WriteLine("Parsing " + fullPath);
             // The map path is appended to the import folder, so callers pass a path relative to
             // it; the file name without extension becomes the output map's name.
-            var tiledObject = new TmxMap(Program.ImportFolder + fullPath);
-            var outputMap = new Export.OutputMap(fileName, levelID, tiledObject.Width, tiledObject.Height);
+            var tmxMap = new TmxMap(Program.ImportFolder + fullPath);
+            var outputMap = new Export.OutputMap(fileName, levelID, tmxMap.Width, tmxMap.Height);
             // Layer names are matched after trimming and lowercasing, so " Map " also matches;
             // only the first matching layer is read.
-            var mapLayer = tiledObject.TileLayers.FirstOrDefault(p => p.Name.Trim().ToLower() == "map");
-                // The background layer is required; foreground and objects layers are optional and
-                // only produce a warning when absent.
-                if (mapLayer == null) throw new Exception("Missing 'map' layer");
-                foreach (var tile in mapLayer.Tiles)
-                {
-                    outputMap.BGTileMap[tile.X, tile.Y] = tile.Gid;
-                }
-            
-            
-                var fgLayer = tiledObject.TileLayers.FirstOrDefault(p => p.Name.Trim().ToLower() == "foreground");
-                if (fgLayer == null) { Console.WriteLine("Warning: Missing 'foreground' layer"); }
-                else
-                {
-                    foreach (var tile in fgLayer.Tiles)
-                    {
-                        outputMap.FGTileMap[tile.X, tile.Y] = tile.Gid;
-                    }
-                }
-            
-                var objLayer = tiledObject.TileLayers.FirstOrDefault(p => p.Name.Trim().ToLower() == "objects");
-                if (objLayer == null) { Console.WriteLine("Warning: Missing 'objects' layer"); }
-                else
-                {
-                    foreach (var tile in objLayer.Tiles)
-                    {
-                        outputMap.ObjectTileMap[tile.X, tile.Y] = tile.Gid;
-                    }
-                }
+            var mapLayer = tmxMap.TileLayers.FirstOrDefault(p => p.Name.Trim().ToLower() == "map");
+            // The background layer is required; foreground and objects layers are optional and
+            // only produce a warning when absent.
+            if (mapLayer == null) throw new Exception("Missing 'map' layer");
+            foreach (var tile in mapLayer.Tiles)
+            {
+                outputMap.BGTileMap[tile.X, tile.Y] = tile.Gid;
+            }
 
-                // Gid 0 means an empty cell, so it gets a default entry before any tileset is
-                // read.
-                outputMap.TileDataDict[0] = new Export.TileData();
-            foreach (TmxTileset tileset in tiledObject.Tilesets)
+            var fgLayer = tmxMap.TileLayers.FirstOrDefault(p => p.Name.Trim().ToLower() == "foreground");
+            if (fgLayer == null) { Console.WriteLine("Warning: Missing 'foreground' layer"); }
+            else
+            {
+                foreach (var tile in fgLayer.Tiles)
+                {
+                    outputMap.FGTileMap[tile.X, tile.Y] = tile.Gid;
+                }
+            }
+
+            var objLayer = tmxMap.TileLayers.FirstOrDefault(p => p.Name.Trim().ToLower() == "objects");
+            if (objLayer == null) { Console.WriteLine("Warning: Missing 'objects' layer"); }
+            else
+            {
+                foreach (var tile in objLayer.Tiles)
+                {
+                    outputMap.ObjectTileMap[tile.X, tile.Y] = tile.Gid;
+                }
+            }
+
+            // Gid 0 means an empty cell, so it gets a default entry before any tileset is
+            // read.
+            outputMap.TileDataDict[0] = new Export.TileData();
+            foreach (TmxTileset tileset in tmxMap.Tilesets)
             {
                 var outputTileset = new Export.TileSet()
                 {
@@ -109,15 +108,14 @@ namespace Scorpion
                     }
                     objectTypeName = objectTypeName.Trim().ToLower();
 
-                    // Object type 1 is a block and 2 is an actor; any other type keeps the default
-                    // and gets no link.
+                    // Any type but a block or an actor keeps the default and gets no link.
                     switch (objectTypeName) {
                         case "block":
-                            newTile.ObjectType = 1;
+                            newTile.ObjectType = Export.TileData.ObjectType_Block;
                             newTile.BlockLink = tilename;
                             break;
                         case "actor":
-                            newTile.ObjectType = 2;
+                            newTile.ObjectType = Export.TileData.ObjectType_Actor;
                             newTile.ActorLink = new Export.GameActorLink(tilename);
                             break;
                     }
@@ -139,7 +137,7 @@ namespace Scorpion
                 outputMap.Tilesets.Add(outputTileset);
             }
 
-            foreach (var objGroup in tiledObject.ObjectGroups)
+            foreach (var objGroup in tmxMap.ObjectGroups)
             {
                 foreach (var obj in objGroup.Objects)
                 {
@@ -185,21 +183,20 @@ namespace Scorpion
                                     disableVar = val;
                                     break;
                                 case "pushout":
-                                    // Pushout values: 1 up, 2 down, 3 left, 4 right; an unknown
-                                    // value keeps 0.
+                                    // An unknown pushout value keeps 0, no push.
                                     switch (val)
                                     {
                                         case "up":
-                                            pushout = 1;
+                                            pushout = Export.GameEvent.PUSHOUT_UP;
                                             break;
                                         case "down":
-                                            pushout = 2;
+                                            pushout = Export.GameEvent.PUSHOUT_DOWN;
                                             break;
                                         case "left":
-                                            pushout = 3;
+                                            pushout = Export.GameEvent.PUSHOUT_LEFT;
                                             break;
                                         case "right":
-                                            pushout = 4;
+                                            pushout = Export.GameEvent.PUSHOUT_RIGHT;
                                             break;
                                     }
                                     break;
@@ -208,14 +205,14 @@ namespace Scorpion
                             }
                         }
 
-                        // Unknown object types fall back to event type 1, the same as "trigger".
-                        int eventType = 1;
+                        // Unknown object types fall back to a trigger.
+                        int eventType = Export.GameEvent.EVENTTYPE_TRIGGER;
 
                         switch (obj.Type.Trim().ToLower())
                         {
-                            case "trigger": eventType = 1; break;
-                            case "dialogue": eventType = 2; break;
-                            case "interaction": eventType = 3; break;
+                            case "trigger": eventType = Export.GameEvent.EVENTTYPE_TRIGGER; break;
+                            case "dialogue": eventType = Export.GameEvent.EVENTTYPE_DIALOGUE; break;
+                            case "interaction": eventType = Export.GameEvent.EVENTTYPE_INTERACTION; break;
                         }
                         outputMap.Events.Add(new Export.GameEvent()
                         {
@@ -237,7 +234,7 @@ namespace Scorpion
             {
                 list.Add(int.Parse(p) + offset);
             }
-            while (list.Count < 24) list.Add(0);
+            while (list.Count < Export.GameAnimation.MaxAnimFrames) list.Add(0);
             return list.ToArray();
         }
     }

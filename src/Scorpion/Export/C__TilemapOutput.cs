@@ -441,7 +441,7 @@ namespace Scorpion.Export
             {
                 Function.AddWord(output, path.Nodes.Count);
                 // Every path takes a fixed 16 node slots, zero-filled; nodes past 16 are dropped.
-                for (int i = 0; i < 16; i++)
+                for (int i = 0; i < GamePath.MaxPathNodes; i++)
                 {
                     if (i < path.Nodes.Count)
                     {

@@ -342,7 +342,7 @@ namespace Scorpion.Export
                 Function.AddWord(data, pnl.GamePanelOptions.Count);
                 // Always eight option slots; unused slots are zero, and options past eight are
                 // counted but not written.
-                for (int i = 0; i < 8; i++)
+                for (int i = 0; i < GamePanel.MAXOPTIONS; i++)
                 {
                     if (i < pnl.GamePanelOptions.Count)
                     {
@@ -358,7 +358,7 @@ namespace Scorpion.Export
                 Function.AddWord(data, pnl.Elements.Count);
                 // Always eight element slots; an empty slot writes thirteen zero words to match
                 // the size of a full element.
-                for (int i = 0; i < 8; i++)
+                for (int i = 0; i < GamePanel.MAXELEMENTS; i++)
                 {
                     if (i < pnl.Elements.Count)
                     {

@@ -34,8 +34,7 @@ namespace Scorpion.Export
 
         public override void Serialize(List<byte> output)
         {
-            // Opcode 11 identifies a choice command.
-            Function.AddWord(output, 11);
+            Function.AddWord(output, OPCODE_CHOICE);
             Function.AddLong(output, CharacterOffset);
             Function.AddLong(output, DivertOffset);
             Function.AddCompareOp(output, CompareOp);
