@@ -85,7 +85,7 @@ namespace IFF
 				r.BaseStream.Seek(4, System.IO.SeekOrigin.Current);
 				BitsPerPixel = r.ReadByte();
 				MaskType = (Mask)r.ReadByte();
-				IsCompressed = ((r.ReadByte() == 0) ? false : true);
+				IsCompressed = r.ReadByte() != 0;
 			}
 
 			//Read Body Chunk
@@ -124,7 +124,7 @@ namespace IFF
 				byte[] body = br.ReadBytes(size);
 				try
 				{
-					ReadPixels2(br, body, b);
+					DecodeBody(br, body, b);
 				}
 				catch
 				{
@@ -136,7 +136,7 @@ namespace IFF
 				return b;
 			}
 
-			public void ReadPixels2(BinaryReader br, byte[] body, Bitmap bm)
+			public void DecodeBody(BinaryReader br, byte[] body, Bitmap bm)
 			{
 				//Get the number of bytes / row
 				// Each plane row is padded to a whole 16-bit word, and a masked image stores a mask
@@ -149,13 +149,13 @@ namespace IFF
 				//Uncompress bitmap, buffer is filled for width of image
 				byte[] buffer = (IsCompressed) ? Decompress(br, bytesPerRow * Height, body) : body;
 
-				byte[] buffer2 = new byte[Width * Height];
+				byte[] indexes = new byte[Width * Height];
 
 				if (IsChunky)
 				{
 					for (int i = 0; i < Height; i++)
 					{
-						Array.Copy(buffer, i * bytesPerRow, buffer2, i * Width, Width);
+						Array.Copy(buffer, i * bytesPerRow, indexes, i * Width, Width);
 					}
 				}
 				else
@@ -179,7 +179,7 @@ namespace IFF
 							{
 								if (b[c])
 								{
-									buffer2[k + i * Width] = (byte)(((int)buffer2[k + i * Width]) | (1 << j));
+									indexes[k + i * Width] = (byte)(indexes[k + i * Width] | (1 << j));
 								}
 								c++;
 							}
@@ -196,7 +196,7 @@ namespace IFF
 				// Copied a row at a time, since each locked row is padded to the stride.
 				for (int i = 0; i < Height; i++)
 				{
-					Marshal.Copy(buffer2, i * Width, bmData.Scan0 + i * bmData.Stride, Width);
+					Marshal.Copy(indexes, i * Width, bmData.Scan0 + i * bmData.Stride, Width);
 				}
 				bm.UnlockBits(bmData);
 			}
@@ -317,7 +317,7 @@ namespace IFF
 		{
 			byte[] buffer = r.ReadBytes(4);
 			// IFF numbers are big-endian.
-			return (int)((((((buffer[0] << 8) + buffer[1]) << 8) + buffer[2]) << 8) + buffer[3]);
+			return (((((buffer[0] << 8) + buffer[1]) << 8) + buffer[2]) << 8) + buffer[3];
 		}
 
 		private static int Read16(BinaryReader r)

@@ -30,7 +30,7 @@ namespace Scorpion
 
     internal static string[] Split(this string s, string splitvar)
     {
-      return s.Split(splitvar.ToCharArray()).ToArray();
+      return s.Split(splitvar.ToCharArray());
     }
 
     #endregion ToArray<string> from Split
@@ -117,26 +117,24 @@ namespace Scorpion
       // The value is stored as 16.16 fixed point, so 1.5 becomes 0x00018000; the cast truncates
       // toward zero.
       int num = (int)(value * 65536.0);
-      byte[] value2 = new byte[4]
+      byteList.AddRange(new byte[4]
       {
         (byte) (num >> 24),
         (byte) (num >> 16),
         (byte) (num >> 8),
         (byte) num
-      };
-      byteList.AddRange(value2);
+      });
     }
 
     public static void AddHalfQuick(this List<byte> byteList, double value)
     {
       // The value is stored as 8.8 fixed point, so 1.5 becomes 0x0180.
       int num = (int)(value * 256.0);
-      byte[] value2 = new byte[2]
+      byteList.AddRange(new byte[2]
       {
         (byte) (num >> 8),
         (byte) num
-      };
-      byteList.AddRange(value2);
+      });
     }
 
     #endregion Write Floating point
@@ -145,24 +143,22 @@ namespace Scorpion
 
     public static void AddLong(this List<byte> byteList, int value)
     {
-      byte[] value2 = new byte[4]
+      byteList.AddRange(new byte[4]
       {
         (byte) (value >> 24),
         (byte) (value >> 16),
         (byte) (value >> 8),
         (byte) value
-      };
-      byteList.AddRange(value2);
+      });
     }
 
     public static void AddWord(this List<byte> byteList, int value)
     {
-      byte[] value2 = new byte[2]
+      byteList.AddRange(new byte[2]
       {
         (byte) (value >> 8),
         (byte) value
-      };
-      byteList.AddRange(value2);
+      });
     }
 
     public static void AddAnimSet(this List<byte> bytelist, string[] animSet)
@@ -228,7 +224,7 @@ namespace Scorpion
     
     #region BitArrays
 
-    public static void AddBitArray(this List<byte> byteList, System.Collections.BitArray value)
+    public static void AddBitArray(this List<byte> byteList, BitArray value)
     {
       // Integer division drops any trailing bits, so callers keep Count a multiple of 8; the image
       // encoders pad the width to 16 to ensure this.
@@ -237,9 +233,9 @@ namespace Scorpion
       byteList.AddRange(array);
     }
 
-    public static void ReverseBitOrder(this System.Collections.BitArray bitArray)
+    public static void ReverseBitOrder(this BitArray bitArray)
     {
-      var tempBitArray = new System.Collections.BitArray(bitArray);
+      var tempBitArray = new BitArray(bitArray);
       // Only whole bytes are flipped; with a length that is not a multiple of 8, the bits after
       // the last full byte stay as they are.
       for (int i = 0; i < tempBitArray.Length / 8; i++)

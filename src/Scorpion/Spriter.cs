@@ -103,7 +103,7 @@ namespace Scorpion
                                 hash = md5.ComputeHash(stream);
                             }
 
-                            StringBuilder sb = new System.Text.StringBuilder();
+                            StringBuilder sb = new StringBuilder();
                             for (int i = 0; i < hash.Length; i++)
                             {
                                 sb.Append(hash[i].ToString("X2"));

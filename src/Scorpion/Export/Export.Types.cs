@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
-using System.Reflection.Emit;
-using System.Security.Policy;
 
 namespace Scorpion.Export
 {
@@ -49,16 +47,16 @@ namespace Scorpion.Export
         /// </summary>
         internal void ParseSource(string imagePath)
         {
-            var ss = Function.Split(imagePath, ":");
-            Bitmap bmImg = (Bitmap)System.Drawing.Image.FromFile(ss[0]);
+            var sourceParts = Function.Split(imagePath, ":");
+            Bitmap bmImg = (Bitmap)System.Drawing.Image.FromFile(sourceParts[0]);
 
             //Grid offset
             int offsetX = 0;
             int offsetY = 0;
-            if (ss.Length >= 2)
+            if (sourceParts.Length >= 2)
             {
-                offsetX = int.Parse(ss[1]);
-                offsetY = int.Parse(ss[2]);
+                offsetX = int.Parse(sourceParts[1]);
+                offsetY = int.Parse(sourceParts[2]);
             }
 
             for (int px = 0; px < 16; px++)

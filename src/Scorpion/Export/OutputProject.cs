@@ -476,11 +476,11 @@ namespace Scorpion.Export
         /// </summary>
         private byte[] GetMD5()
         {
-            MD5CryptoServiceProvider md5Oscp = new MD5CryptoServiceProvider();
+            MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
             FileStream appstream = new FileStream(Process.GetCurrentProcess().MainModule.FileName, FileMode.Open, FileAccess.Read);
-            md5Oscp.ComputeHash(appstream);
+            md5.ComputeHash(appstream);
             appstream.Close();
-            return md5Oscp.Hash;
+            return md5.Hash;
         }
     }
 

@@ -18,7 +18,7 @@ namespace Scorpion.Export
         {
             ID = name;
             NumericID = OutputProject.Instance.Images.Count;
-            var gi = new GameImage(image, false, OutputProject.Instance.TalkpadPalette, 0, 0);
+            new GameImage(image, false, OutputProject.Instance.TalkpadPalette, 0, 0);
             // Add throws if a portrait with the same name already exists.
             OutputProject.Instance.VM_Portrait.Add(ID, this);
 

@@ -17,7 +17,7 @@ namespace Scorpion.Import
         public int TotalFrames;
         public string Name;
 
-        public AMSP_Anim() { ;}
+        public AMSP_Anim() { }
     }
     /// <summary>
     /// Loads a bitplane sprite bank, either as separate sprites or packed into one tile sheet.
@@ -48,13 +48,13 @@ namespace Scorpion.Import
             {
                 // Each 4-bit channel is widened to 8 bits by repeating the nibble. For example,
                 // 0xA becomes 0xAA.
-                int a = b[pos];
-                a = (a << 4) | a;
-                int c = b[pos + 1] >> 4;
-                c = (c << 4) | c;
-                int d = (b[pos + 1] & 0x0F);
-                d = (d << 4) | d;
-                PaletteList.Add(Color.FromArgb(255, a, c, d));
+                int red = b[pos];
+                red = (red << 4) | red;
+                int green = b[pos + 1] >> 4;
+                green = (green << 4) | green;
+                int blue = (b[pos + 1] & 0x0F);
+                blue = (blue << 4) | blue;
+                PaletteList.Add(Color.FromArgb(255, red, green, blue));
                 pos += 2;
             }
             // Format 6 gives 64 colours, so the second 32 are half-brightness copies of the first
@@ -147,7 +147,7 @@ namespace Scorpion.Import
         {
             // The output goes into a subfolder named after the bank, with one PNG per sprite
             // numbered from 000.
-            path = path + "//" + name + "//";
+            path = path + "/" + name + "/";
 
             Directory.CreateDirectory(path);
             using (var sw = new StreamWriter(path + name + ".sprtr"))

@@ -12,7 +12,7 @@ namespace Scorpion.Import
         public static string ProjectName;
                         
         public static List<Color[,]> Tiles = new List<Color[,]>();
-        public static System.Collections.Generic.HashSet<Color> PaletteSet = new HashSet<Color>();
+        public static HashSet<Color> PaletteSet = new HashSet<Color>();
                 
         public static void FromBitmap()
         {
@@ -40,32 +40,32 @@ namespace Scorpion.Import
             }
             bm.Dispose();
 
-            string sLayer0 = "";
+            string primaryLayer = "";
             for (int y = 0; y < Height; y++)
             {
                 for (int x = 0; x < Width; x++)
                 {
-                    sLayer0 += layer[x, y].ToString() + ",";
+                    primaryLayer += layer[x, y].ToString() + ",";
                 }
-                sLayer0 += Environment.NewLine;
+                primaryLayer += Environment.NewLine;
             }
             // Trim drops the trailing newline, and Substring then drops the final comma, so each
             // row but the last ends with a comma before its line break.
-            sLayer0 = sLayer0.Trim();
-            sLayer0 = sLayer0.Substring(0, sLayer0.Length - 1);
+            primaryLayer = primaryLayer.Trim();
+            primaryLayer = primaryLayer.Substring(0, primaryLayer.Length - 1);
 
-            string sLayer1 = "";
+            string secondaryLayer = "";
             //write an empty layer
             for (int y = 0; y < Height; y++)
             {
                 for (int x = 0; x < Width; x++)
                 {
-                    sLayer1 += "0,";
+                    secondaryLayer += "0,";
                 }
-                sLayer1 += Environment.NewLine;
+                secondaryLayer += Environment.NewLine;
             }
-            sLayer1 = sLayer1.Trim();
-            sLayer1 = sLayer1.Substring(0, sLayer1.Length - 1);
+            secondaryLayer = secondaryLayer.Trim();
+            secondaryLayer = secondaryLayer.Substring(0, secondaryLayer.Length - 1);
 
 
             // The template's placeholders are filled by plain text replacement, so each one must
@@ -74,8 +74,8 @@ namespace Scorpion.Import
 
             map = map.Replace("{mapwidth}", Width.ToString());
             map = map.Replace("{mapheight}", Height.ToString());
-            map = map.Replace("{primarylayer}", sLayer0);
-            map = map.Replace("{secondarylayer}", sLayer1);
+            map = map.Replace("{primarylayer}", primaryLayer);
+            map = map.Replace("{secondarylayer}", secondaryLayer);
             map = map.Replace("{tilecount}", Tiles.Count.ToString());
 
             string project = File.ReadAllText("template/project.txt");
@@ -194,7 +194,7 @@ namespace Scorpion.Import
         /// </summary>
         internal static void ExportBlockPalette(string projectPath)
         {
-            Bitmap tempImage = new Bitmap(16, 16, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+            Bitmap tempImage = new Bitmap(16, 16, PixelFormat.Format8bppIndexed);
 
             List<Color> palette = new List<Color>(PaletteSet);
             Function.OrderPalette(palette);

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Drawing;
 using Newtonsoft.Json;
-using Scorpion;
 
 namespace Scorpion.Export
 {
@@ -362,12 +361,12 @@ namespace Scorpion.Export
 
             var outputAnims = new List<GameAnimation>();
 
-            int layer = 0;
+            int slot = 0;
 
             foreach (var anim in animations)
             {
                 // Slot 0 is the only entry allowed to have no frames.
-                if (anim.Animation.TotalFrames == 0 && layer > 0)
+                if (anim.Animation.TotalFrames == 0 && slot > 0)
                 {
                     throw new Exception("Map animation has 0 frames");
                 }
@@ -375,15 +374,15 @@ namespace Scorpion.Export
                 // indices as gids.
                 if (!outputAnims.Contains(anim.Animation))
                 {
-                    for (int innerLayer = 0; innerLayer < anim.Animation.TotalFrames; innerLayer++)
+                    for (int frame = 0; frame < anim.Animation.TotalFrames; frame++)
                     {
                         // Frames are rewritten from gids to graphics indices in the .gfx order.
-                        anim.Animation.AnimFrames[innerLayer] = animDict[anim.Animation.AnimFrames[innerLayer]];
+                        anim.Animation.AnimFrames[frame] = animDict[anim.Animation.AnimFrames[frame]];
                     }
                     outputAnims.Add(anim.Animation);
                 }
                 Function.AddAnimation(output, anim.Animation);
-                layer++;
+                slot++;
             }
 
 
