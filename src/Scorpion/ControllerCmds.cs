@@ -90,7 +90,7 @@ namespace Scorpion
         ///<inheritdoc/>
         public override uint Address { get { return (0xD5020000); } }
         ///<inheritdoc/>
-        public override short Size { get { return 598; } }
+        public override short Size { get { return (short)Configuration.SizeOf; } }
         /// <summary>
         /// This property must hold the configuration which is going to store in Sentry4
         /// </summary>
@@ -177,7 +177,7 @@ namespace Scorpion
         ///<inheritdoc/>
         public override uint Address { get { return 0x55000002; } }
         ///<inheritdoc/>
-        public override short Size { get { return 16; } }
+        public override short Size { get { return (short)State.SizeOf; } }
         /// <summary>
         /// This property hold the state of the controller
         /// </summary>
@@ -211,9 +211,9 @@ namespace Scorpion
     public class GetLog:ControllerCmd
     {
         ///<inheritdoc/>
-        public override uint Address { get { return (0x55020400 + (uint)Start * 16); } }
+        public override uint Address { get { return (0x55020400 + (uint)Start * LogItem.SIZE); } }
         ///<inheritdoc/>
-        public override short Size { get { return (short)(Count*16); } }
+        public override short Size { get { return (short)(Count * LogItem.SIZE); } }
         /// <summary>
         /// This property must hold the start index to want to get from log list
         /// </summary>
@@ -241,7 +241,7 @@ namespace Scorpion
             var items = new List<LogItem>();
 
             //iterate
-            var count = (data.Length / 16);
+            var count = (data.Length / LogItem.SIZE);
             // Integer division drops any trailing bytes that do not make a full 16-byte entry, so
             // 40 bytes yield two items.
             for (var i = 0; i < count; i++)
@@ -250,7 +250,7 @@ namespace Scorpion
                 var item = new LogItem();
                 // Entry i is bytes i*16 up to i*16+15, and each is decoded with the controller's
                 // configuration, so Controller must be set.
-                item.FromBinary(this.Controller.Configuration, data.Skip(i * 16).Take(16).ToArray());
+                item.FromBinary(this.Controller.Configuration, data.Skip(i * LogItem.SIZE).Take(LogItem.SIZE).ToArray());
 
                 items.Add(item);
             }
@@ -268,7 +268,7 @@ namespace Scorpion
         ///<inheritdoc/>
         public override uint Address { get { return 0x55020000; } }
         ///<inheritdoc/>
-        public override short Size { get { return 598; } }
+        public override short Size { get { return (short)Configuration.SizeOf; } }
         /// <summary>
         /// This property hold the Sentry4 configuration
         /// </summary>

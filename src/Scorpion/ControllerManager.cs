@@ -224,12 +224,12 @@ namespace Scorpion
                 // Wait first for the device to enter Calibration mode; without this the second
                 // loop could exit at once, before the mode had changed.
                 while (ControllerManager.Controller.State.Mode != WorkingMode.Calibration && !cancellationToken.IsCancellationRequested)
-                    await Task.Delay(200, cancellationToken);
+                    await Task.Delay(Controller.StatePollingInterval, cancellationToken);
 
-                // Then wait until the device leaves Calibration mode. Mode is polled every 200 ms,
+                // Then wait until the device leaves Calibration mode. Mode is polled as often as it is read,
                 // and cancelling during a delay ends it with a TaskCanceledException.
                 while (ControllerManager.Controller.State.Mode == WorkingMode.Calibration && !cancellationToken.IsCancellationRequested)
-                    await Task.Delay(200, cancellationToken);
+                    await Task.Delay(Controller.StatePollingInterval, cancellationToken);
             }, Properties.Resources.Calibration3Dot, Properties.Resources.CalibrationComplete, Properties.Resources.CalibrationFailure);
             dialog.ShowDialog();
         }

@@ -150,9 +150,9 @@ namespace Scorpion
 			{
 				// Divider ratio raw/(32767 - raw). Full scale is excluded above to avoid dividing
 				// by zero, and a ratio of zero or less is reported as 0.
-				var RP1 = (float) raw0 / (float)(short.MaxValue - raw0);
-				if (RP1>0)
-					Temperature = configuration.B0 / (float)Math.Log(RP1 / configuration.RP0) - 273.15f;
+				var dividerRatio0 = (float) raw0 / (short.MaxValue - raw0);
+				if (dividerRatio0>0)
+					Temperature = configuration.B0 / (float)Math.Log(dividerRatio0 / configuration.RP0) - 273.15f;
 				else 
 					Temperature = 0;
 			}
@@ -166,9 +166,9 @@ namespace Scorpion
 			short raw1 = BitConverter.ToInt16(data, 12);
 			if (raw1 != short.MaxValue && configuration.RP1 > 0)
 			{
-				var RP2 = (float) raw1 / (float)(short.MaxValue-raw1);
-				if (RP2>0)
-					MotorTemperature = configuration.B1 / (float) Math.Log(RP2/ configuration.RP1) - 273.15f;
+				var dividerRatio1 = (float) raw1 / (short.MaxValue-raw1);
+				if (dividerRatio1>0)
+					MotorTemperature = configuration.B1 / (float) Math.Log(dividerRatio1/ configuration.RP1) - 273.15f;
 				else
 					MotorTemperature = 0;
 			}
