@@ -228,30 +228,30 @@ namespace Scorpion.Controls
 
             var collection = ControllerManager.Controller.LogEx;
 
-            var f = collection.First();
-            var l = collection.Last();
+            var first = collection.First();
+            var last = collection.Last();
 
             // The first and last records are added as boundaries so the intervals cover the whole
             // log, from its start to its end.
-            if (!filters.Contains(f))
-                filters.Insert(0, f);
+            if (!filters.Contains(first))
+                filters.Insert(0, first);
 
-            if (!filters.Contains(l))
-                filters.Add(l);
+            if (!filters.Contains(last))
+                filters.Add(last);
 
             // Each pair of neighbouring boundaries becomes one filter entry, so n boundaries give
             // n - 1 entries.
             for (var i = 0; i < filters.Count - 1; i++)
             {
-                var i1 = filters[i];
-                var i2 = filters[i + 1];
+                var start = filters[i];
+                var end = filters[i + 1];
 
                 // The cast truncates toward zero. For example, a gap of 90.7 s is shown as 90.
-                var interval = (int)(i2.Time - i1.Time).TotalSeconds;
+                var interval = (int)(end.Time - start.Time).TotalSeconds;
 
                 // The Tag holds the "start:end" indexes that OnFilterSelected parses. The Content
                 // shows the start index and the interval length in seconds.
-                logFilter.Items.Add(new ComboBoxItem { Tag = string.Format("{0}:{1}", collection.IndexOf(i1), collection.IndexOf(i2)), Content = string.Format("{0}:{1}", collection.IndexOf(i1), interval) });
+                logFilter.Items.Add(new ComboBoxItem { Tag = string.Format("{0}:{1}", collection.IndexOf(start), collection.IndexOf(end)), Content = string.Format("{0}:{1}", collection.IndexOf(start), interval) });
             }
         }
 
@@ -397,7 +397,7 @@ namespace Scorpion.Controls
                 {
                     var p = c.Viewport.Visible;
 
-                    var i = p.Location;
+                    var location = p.Location;
 
                     // The pan is scaled by each chart's visible size, not copied in data units.
                     // For example, a pan of 100 on a source 1000 wide moves a chart 500 wide by
@@ -405,7 +405,7 @@ namespace Scorpion.Controls
                     var deltaX = p.Width * (panX / visible.Width);
                     var deltaY = p.Height * (panY / visible.Height);
 
-                    c.Viewport.Visible = new DataRect(i.X + deltaX, i.Y + deltaY, p.Width, p.Height);
+                    c.Viewport.Visible = new DataRect(location.X + deltaX, location.Y + deltaY, p.Width, p.Height);
                 }
             }
         }

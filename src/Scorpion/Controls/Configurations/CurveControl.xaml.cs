@@ -75,7 +75,7 @@ namespace Scorpion.Controls.Configurations
 			for (int i = 0; i <= 100; i += 10)
 			{
 				var point = new YDraggablePoint(i, _customCurve);
-				point.PointMoved += сurvePoint_PointMoved;
+				point.PointMoved += curvePoint_PointMoved;
 				point.PointRemoved += curvePoint_PointRemoved;
 				curveChart.Children.Add(point);
 			}
@@ -204,7 +204,7 @@ namespace Scorpion.Controls.Configurations
 
 		#region Event handlers
 
-		private void сurvePoint_PointMoved(object sender, EventArgs eventArgs)
+		private void curvePoint_PointMoved(object sender, EventArgs eventArgs)
 		{
 			// Moving any handle marks the curve as custom, so later factor or norm changes stop
 			// overwriting it.
@@ -218,7 +218,7 @@ namespace Scorpion.Controls.Configurations
 			// ends.
 			if (point.BindIndex != 0 && point.BindIndex != 100)
 			{
-				point.PointMoved -= сurvePoint_PointMoved;
+				point.PointMoved -= curvePoint_PointMoved;
 				point.PointRemoved -= curvePoint_PointRemoved;
 				curveChart.Children.Remove(point);
 
@@ -239,7 +239,7 @@ namespace Scorpion.Controls.Configurations
 				if (curveChart.Children.Where(node => node is YDraggablePoint).Cast<YDraggablePoint>().Count(point => point.BindIndex == index) == 0)
 				{
 					var point = new YDraggablePoint(index, _customCurve);
-					point.PointMoved += сurvePoint_PointMoved;
+					point.PointMoved += curvePoint_PointMoved;
 					point.PointRemoved += curvePoint_PointRemoved;
 					curveChart.Children.Add(point);
 
