@@ -40,7 +40,7 @@ namespace Scorpion.Tests
 
                 Assert.Contains("Success.", run.Run("", "game"));
 
-                byte[] vm = File.ReadAllBytes(run.Path_("out/data/project.vm"));
+                byte[] vm = File.ReadAllBytes(run.FullPath("out/data/project.vm"));
                 // Dialogue: opcode 10, the portrait's image number (0 for none), the text.
                 int hero = IndexOf(vm, Encoding.ASCII.GetBytes("Hi")) - 4;
                 Assert.Equal(new byte[] { 0, 10 }, vm.Skip(hero).Take(2));

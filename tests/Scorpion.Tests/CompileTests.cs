@@ -28,9 +28,9 @@ namespace Scorpion.Tests
 
                 Assert.Contains("Success.", output);
                 foreach (string file in new[] { "game.exe", "game.exe.info", "data/project.dat", "data/project.gfx", "data/project.vm", "data/talkpad.gfx", "data/1.map", "data/1.gfx", "data/1.img" })
-                    Assert.True(File.Exists(run.Path_("out/" + file)), file);
+                    Assert.True(File.Exists(run.FullPath("out/" + file)), file);
 
-                byte[] dat = File.ReadAllBytes(run.Path_("out/data/project.dat"));
+                byte[] dat = File.ReadAllBytes(run.FullPath("out/data/project.dat"));
                 Assert.Equal(2, Word(dat, FrameWaitAt));
                 // The blank image, 128 glyphs, 2 animation frames, 1 block, 10 digits.
                 int images = Word(dat, ImageCountAt);
@@ -42,19 +42,19 @@ namespace Scorpion.Tests
                 Assert.Equal(3 << 16, Long(dat, hero));
                 Assert.Equal(1, dat[hero + 34]);
 
-                byte[] vm = File.ReadAllBytes(run.Path_("out/data/project.vm"));
+                byte[] vm = File.ReadAllBytes(run.FullPath("out/data/project.vm"));
                 // The blank variable, score = 5, met = false.
                 Assert.Equal(new[] { 3, 0, 5, 0 }, new[] { Word(vm, 0), Word(vm, 2), Word(vm, 4), Word(vm, 6) });
                 Assert.Contains("VM Length: ", output);
                 Assert.Contains("Bye-bye", System.Text.Encoding.ASCII.GetString(vm));
 
                 // The one foreground tile gets index 1 of the two foreground indices, in the padded map.
-                byte[] map = File.ReadAllBytes(run.Path_("out/data/1.map"));
+                byte[] map = File.ReadAllBytes(run.FullPath("out/data/1.map"));
                 Assert.Equal(2, Word(map, 12));
                 Assert.Equal(1, map[14 + 2 + 4 * Word(map, 14) + 4 * 16 + 6]);
 
                 // The panel is 18 pixels wide: its second row's plane 1 holds 18 set bits, padded to 32.
-                byte[] img = File.ReadAllBytes(run.Path_("out/data/1.img"));
+                byte[] img = File.ReadAllBytes(run.FullPath("out/data/1.img"));
                 int row = 6 + 2 + 4 * Word(img, 6) + 4 * Word(img, 4);
                 Assert.Equal(new byte[] { 0xFF, 0xFF, 0xC0, 0 }, img.Skip(row + 4).Take(4));
             }
@@ -71,7 +71,7 @@ namespace Scorpion.Tests
                     run.Write(folder + "/project.ink", "");
                     run.Png(folder + "/project_palette.png", 16, 16, SampleProject.Palette, (x, y) => 0);
                 }
-                Directory.CreateDirectory(run.Path_("beta"));
+                Directory.CreateDirectory(run.FullPath("beta"));
 
                 string menu = run.Run("\n");
                 Assert.Contains("Compile Project Selection:", menu);
@@ -79,10 +79,10 @@ namespace Scorpion.Tests
                 Assert.DoesNotContain("beta", menu);
                 Assert.DoesNotContain("mytemplate", menu);
                 Assert.Contains("B: From Base Image", menu);
-                Assert.False(Directory.Exists(run.Path_("alpha-out")));
+                Assert.False(Directory.Exists(run.FullPath("alpha-out")));
 
                 Assert.Contains("Success.", run.Run("1\n"));
-                Assert.True(File.Exists(run.Path_("alpha-out/data/project.dat")));
+                Assert.True(File.Exists(run.FullPath("alpha-out/data/project.dat")));
 
                 Assert.Contains("Fatal error.", run.Run("7\n"));
             }

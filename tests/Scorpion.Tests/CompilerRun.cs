@@ -26,12 +26,12 @@ namespace Scorpion.Tests
                 File.Copy(f, Path.Combine(Dir, "template", Path.GetFileName(f)));
         }
 
-        public string Path_(string relative) => Path.Combine(Dir, relative);
+        public string FullPath(string relative) => Path.Combine(Dir, relative);
 
         public void Write(string relative, string text)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(Path_(relative)));
-            File.WriteAllText(Path_(relative), text.Replace("\r\n", "\n"));
+            Directory.CreateDirectory(Path.GetDirectoryName(FullPath(relative)));
+            File.WriteAllText(FullPath(relative), text.Replace("\r\n", "\n"));
         }
 
         public string Run(string input, params string[] args)
@@ -74,8 +74,8 @@ namespace Scorpion.Tests
                     Marshal.Copy(row, 0, data.Scan0 + y * data.Stride, row.Length);
                 }
                 bm.UnlockBits(data);
-                Directory.CreateDirectory(Path.GetDirectoryName(Path_(relative)));
-                bm.Save(Path_(relative), ImageFormat.Png);
+                Directory.CreateDirectory(Path.GetDirectoryName(FullPath(relative)));
+                bm.Save(FullPath(relative), ImageFormat.Png);
             }
         }
 

@@ -22,12 +22,12 @@ namespace Scorpion.Tests
                             bool checkedTile = (y < 16 && x >= 16 && x < 32) || (y >= 16 && x >= 32);
                             bm.SetPixel(x, y, !checkedTile ? Color.Red : (x + y) % 2 == 0 ? Color.Lime : Color.Blue);
                         }
-                    bm.Save(run.Path_("base.png"), System.Drawing.Imaging.ImageFormat.Png);
+                    bm.Save(run.FullPath("base.png"), System.Drawing.Imaging.ImageFormat.Png);
                 }
 
                 run.Run("B\nQuest\nbase.png\n");
 
-                using (var tiles = new Bitmap(run.Path_("Quest/maps/tiles.png")))
+                using (var tiles = new Bitmap(run.FullPath("Quest/maps/tiles.png")))
                 {
                     Assert.Equal(new Size(256, 16), tiles.Size);
                     Assert.Equal(Color.Red.ToArgb(), tiles.GetPixel(3, 3).ToArgb());
@@ -35,19 +35,19 @@ namespace Scorpion.Tests
                     Assert.Equal(Color.Blue.ToArgb(), tiles.GetPixel(17, 0).ToArgb());
                     Assert.Equal(0, tiles.GetPixel(32, 0).A);
                 }
-                XElement map = XDocument.Load(run.Path_("Quest/maps/map.tmx")).Root;
+                XElement map = XDocument.Load(run.FullPath("Quest/maps/map.tmx")).Root;
                 Assert.Equal("2", (string)map.Element("tileset").Attribute("tilecount"));
                 XElement ground = map.Elements("layer").Single(l => (string)l.Attribute("name") == "map");
                 Assert.Equal("1,2,1,1,1,2", string.Concat(ground.Value.Where(c => !char.IsWhiteSpace(c))));
-                using (var palette = new Bitmap(run.Path_("Quest/project_palette.png")))
+                using (var palette = new Bitmap(run.FullPath("Quest/project_palette.png")))
                 {
                     var entries = palette.Palette.Entries.Take(3).Select(c => c.ToArgb()).OrderBy(c => c);
                     Assert.Equal(new[] { Color.Red, Color.Lime, Color.Blue }.Select(c => c.ToArgb()).OrderBy(c => c), entries);
                 }
-                Assert.True(File.Exists(run.Path_("Quest/maps/objects.png")));
+                Assert.True(File.Exists(run.FullPath("Quest/maps/objects.png")));
 
                 Assert.Contains("Success.", run.Run("", "Quest"));
-                Assert.True(File.Exists(run.Path_("output/quest/data/1.map")));
+                Assert.True(File.Exists(run.FullPath("output/quest/data/1.map")));
             }
         }
     }

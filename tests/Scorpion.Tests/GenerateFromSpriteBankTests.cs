@@ -31,22 +31,22 @@ namespace Scorpion.Tests
         {
             using (var run = new CompilerRun())
             {
-                File.WriteAllBytes(run.Path_("hero.abk"), Bank());
+                File.WriteAllBytes(run.FullPath("hero.abk"), Bank());
 
                 run.Run("z\nDemo\nhero.abk\n");
 
                 foreach (string folder in new[] { "maps", "panels", "music", "anim5", "icons" })
-                    Assert.True(Directory.Exists(run.Path_("Demo/" + folder)), folder);
-                using (var sprite = new Bitmap(run.Path_("Demo/hero/000.png")))
+                    Assert.True(Directory.Exists(run.FullPath("Demo/" + folder)), folder);
+                using (var sprite = new Bitmap(run.FullPath("Demo/hero/000.png")))
                 {
                     Assert.Equal(new Size(16, 2), sprite.Size);
                     Assert.Equal(Color.Red.ToArgb(), sprite.GetPixel(5, 0).ToArgb());
                     Assert.Equal(Color.Lime.ToArgb(), sprite.GetPixel(5, 1).ToArgb());
                 }
-                string spriter = File.ReadAllText(run.Path_("Demo/hero/hero.sprtr"));
+                string spriter = File.ReadAllText(run.FullPath("Demo/hero/hero.sprtr"));
                 Assert.Contains("sprite 0 image=\\000.png", spriter);
                 Assert.Contains("sprite 0 x=-3", spriter);
-                using (var palette = new Bitmap(run.Path_("Demo/project_palette.png")))
+                using (var palette = new Bitmap(run.FullPath("Demo/project_palette.png")))
                 {
                     var entries = palette.Palette.Entries.Select(c => c.ToArgb()).ToList();
                     Assert.Contains(Color.Red.ToArgb(), entries);
@@ -55,7 +55,7 @@ namespace Scorpion.Tests
                 }
 
                 // Read as a tile sheet, the slot after the last sprite is filled black within the sheet.
-                using (var sheet = new Scorpion.Import.AMSP(run.Path_("hero.abk"), true).TileMap)
+                using (var sheet = new Scorpion.Import.AMSP(run.FullPath("hero.abk"), true).TileMap)
                     Assert.Equal(Color.Black.ToArgb(), sheet.GetPixel(16, 1).ToArgb());
             }
         }

@@ -110,7 +110,7 @@ hero: Hello there
                         if (x % 4 == 2)
                             bm.SetPixel(x, row * 5 + 2, Color.White);
                     }
-                bm.Save(run.Path_(relative), System.Drawing.Imaging.ImageFormat.Png);
+                bm.Save(run.FullPath(relative), System.Drawing.Imaging.ImageFormat.Png);
             }
         }
     }
