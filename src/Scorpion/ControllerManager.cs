@@ -226,8 +226,8 @@ namespace Scorpion
                 while (ControllerManager.Controller.State.Mode != WorkingMode.Calibration && !cancellationToken.IsCancellationRequested)
                     await Task.Delay(Controller.StatePollingInterval, cancellationToken);
 
-                // Then wait until the device leaves Calibration mode. Mode is polled as often as it is read,
-                // and cancelling during a delay ends it with a TaskCanceledException.
+                // Then wait until the device leaves Calibration mode. Mode is checked once per state
+                // poll, and cancelling during a delay ends it with a TaskCanceledException.
                 while (ControllerManager.Controller.State.Mode == WorkingMode.Calibration && !cancellationToken.IsCancellationRequested)
                     await Task.Delay(Controller.StatePollingInterval, cancellationToken);
             }, Properties.Resources.Calibration3Dot, Properties.Resources.CalibrationComplete, Properties.Resources.CalibrationFailure);
