@@ -41,35 +41,28 @@ namespace IFF
 				byte[] buffer = new byte[size];
 				int inOffset = 0;
 				int outOffset = 0;
-				try
+				while (inOffset < body.Length)
 				{
-					while (inOffset < body.Length)
+					int cmd = body[inOffset++];
+					// 0..127 copies cmd+1 literal bytes, e.g. 2 copies the next 3 bytes.
+					if (cmd <= 127)
 					{
-						int cmd = body[inOffset++];
-						// 0..127 copies cmd+1 literal bytes, e.g. 2 copies the next 3 bytes.
-						if (cmd <= 127)
+						cmd++;
+						Array.Copy(body, inOffset, buffer, outOffset, cmd);
+						inOffset += cmd;
+						outOffset += cmd;
+					}
+					else if (cmd > 128)
+					{
+						// 129..255 repeats the next byte 257-cmd times, e.g. 254 gives 3
+						// copies; 128 consumes only itself.
+						cmd = 257 - cmd;
+						byte repeated = body[inOffset++];
+						for (int i = 0; i < cmd; i++)
 						{
-							cmd++;
-							Array.Copy(body, inOffset, buffer, outOffset, cmd);
-							inOffset += cmd;
-							outOffset += cmd;
-						}
-						else if (cmd > 128)
-						{
-							// 129..255 repeats the next byte 257-cmd times, e.g. 254 gives 3
-							// copies; 128 consumes only itself.
-							cmd = 257 - cmd;
-							byte cmp = body[inOffset++];
-							for (int i = 0; i < cmd; i++)
-							{
-								buffer[outOffset++] = cmp;
-							}
+							buffer[outOffset++] = repeated;
 						}
 					}
-				}
-				catch
-				{
-					throw;
 				}
 
 				return buffer;
@@ -247,10 +240,6 @@ namespace IFF
 							}
 						}
 					}
-				}
-				catch
-				{
-					throw;
 				}
 				finally
 				{

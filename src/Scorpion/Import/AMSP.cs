@@ -83,7 +83,6 @@ namespace Scorpion.Import
             // Sprite headers start at byte 6, where each one holds width, height, format and
             // hotspot.
             pos = 6;
-            int heightCounter = 0;
             // Read Sprites
             for (int n = 0; n < NumOfTiles; n++)
             {
@@ -123,7 +122,6 @@ namespace Scorpion.Import
                             spr.PixelData[i, j] = c;
                         }
                     }
-                heightCounter += height;
                 // Skips the pixel data to reach the next header. This assumes width*height*format
                 // is a multiple of 8, which holds because the width is always a multiple of 16.
                 pos += width * height * format / 8;
