@@ -633,20 +633,20 @@ namespace Scorpion
       }
       else
       {
-        int paletteKey = 0;
-        double closestColor = double.MaxValue;
+        int closestIndex = 0;
+        double closestDistance = double.MaxValue;
         foreach (var dictEntry in paletteDict)
         {
           // This is a squared RGB distance weighted .3/.59/.11 by channel luminance. Ties go to
           // the entry seen first, and an empty palette returns 0.
           double colorDiff = Math.Pow((color.R - dictEntry.Key.R) * .3, 2.0) + Math.Pow((color.G - dictEntry.Key.G) * .59, 2.0) + Math.Pow((color.B - dictEntry.Key.B) * .11, 2.0);
-          if (colorDiff < closestColor)
+          if (colorDiff < closestDistance)
           {
-            closestColor = colorDiff;
-            paletteKey = dictEntry.Value;
+            closestDistance = colorDiff;
+            closestIndex = dictEntry.Value;
           }
         }
-        return paletteKey;
+        return closestIndex;
       }
     }
 

@@ -261,7 +261,7 @@ namespace Scorpion
 						}
 					}
 
-					List<byte> CharArray = new List<byte>();
+					List<byte> characterCodes = new List<byte>();
 
 					string lineAsRendered = "";
 					string lineParsed = "";
@@ -277,7 +277,7 @@ namespace Scorpion
 						if (lowerCaseParsedLine.StartsWith("<br>"))
 						{
 							parsedLine = parsedLine.Substring(4);
-							CharArray.Add(VM_Command.CODE_LINEBREAK);
+							characterCodes.Add(VM_Command.CODE_LINEBREAK);
 							lineParsed = "";
 							lineParsedSize = 0;
 							lineNumber++;
@@ -291,27 +291,27 @@ namespace Scorpion
 						else if (lowerCaseParsedLine.StartsWith("<1>"))
 						{
 							parsedLine = parsedLine.Substring(3);
-							CharArray.Add(VM_Command.CODE_WAIT1);
+							characterCodes.Add(VM_Command.CODE_WAIT1);
 						}
 						else if (lowerCaseParsedLine.StartsWith("<2>"))
 						{
 							parsedLine = parsedLine.Substring(3);
-							CharArray.Add(VM_Command.CODE_WAIT2);
+							characterCodes.Add(VM_Command.CODE_WAIT2);
 						}
 						else if (lowerCaseParsedLine.StartsWith("<3>"))
 						{
 							parsedLine = parsedLine.Substring(3);
-							CharArray.Add(VM_Command.CODE_WAIT3);
+							characterCodes.Add(VM_Command.CODE_WAIT3);
 						}
 						else if (lowerCaseParsedLine.StartsWith("<4>"))
 						{
 							parsedLine = parsedLine.Substring(3);
-							CharArray.Add(VM_Command.CODE_WAIT4);
+							characterCodes.Add(VM_Command.CODE_WAIT4);
 						}
 						else if (lowerCaseParsedLine.StartsWith("<5>"))
 						{
 							parsedLine = parsedLine.Substring(3);
-							CharArray.Add(VM_Command.CODE_WAIT5);
+							characterCodes.Add(VM_Command.CODE_WAIT5);
 						}
 						else
 						{
@@ -320,13 +320,13 @@ namespace Scorpion
 							lineAsRendered += character;
 							// Encoding.ASCII turns non-ASCII characters into '?'.
 							byte characterCodePoint = Encoding.ASCII.GetBytes(character)[0];
-							int characterVariable = OutputProject.Instance.Talkpad_Characters[characterCodePoint];
+							int glyphImageID = OutputProject.Instance.Talkpad_Characters[characterCodePoint];
 
-							if (OutputProject.Instance.Images[characterVariable].Image != null)
+							if (OutputProject.Instance.Images[glyphImageID].Image != null)
 							{
 								// Width is the sum of the glyph image widths; a glyph without an
 								// image adds nothing.
-								lineParsedSize += OutputProject.Instance.Images[characterVariable].Image.Width;
+								lineParsedSize += OutputProject.Instance.Images[glyphImageID].Image.Width;
 							}
 
 							if (lineParsedSize > (OutputProject.Instance.Talkpad_TextMaxWidth - textLimitOffset))
@@ -334,11 +334,11 @@ namespace Scorpion
 								throw new Exception("String too long: " + Environment.NewLine + lineParsed);
 							}
 
-							CharArray.Add(characterCodePoint);
+							characterCodes.Add(characterCodePoint);
 							parsedLine = parsedLine.Substring(1);
 						}
 					}
-					vmOffset += new VM_Command_Dialogue(characterNumericID, CharArray).Length;
+					vmOffset += new VM_Command_Dialogue(characterNumericID, characterCodes).Length;
 				}
 				catch (Exception ex)
 				{

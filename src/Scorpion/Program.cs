@@ -846,11 +846,11 @@ namespace Scorpion
                     {
                         // The run started charWidth pixels back from x. The glyph is cut from the
                         // row below the marker, so it never includes the marker pixels.
-                        int x2 = x - charWidth;
-                        int y2 = y + 1;
-                        Console.WriteLine("Dimensions of character {0} {1}:{2}:{3}:{4}", (char) curChar, x2, y2, charWidth, fontHeight);
+                        int glyphX = x - charWidth;
+                        int glyphY = y + 1;
+                        Console.WriteLine("Dimensions of character {0} {1}:{2}:{3}:{4}", (char) curChar, glyphX, glyphY, charWidth, fontHeight);
                         // Only the image's NumericID is kept, indexed by character code.
-                        OutputProject.Instance.Talkpad_Characters[curChar] = new GameImage(Function.GetSubBitmap(fontBitmap, x2, y2, charWidth, fontHeight), true, fontPalette, 0, 0).NumericID;
+                        OutputProject.Instance.Talkpad_Characters[curChar] = new GameImage(Function.GetSubBitmap(fontBitmap, glyphX, glyphY, charWidth, fontHeight), true, fontPalette, 0, 0).NumericID;
 
                         // Width resets to 0 and is then incremented below for the current pixel.
                         // The pixel that changed colour therefore counts as the first column of

@@ -4,19 +4,18 @@ using System.Linq;
 using System.IO;
 using System.Drawing;
 using TiledSharp;
-using System.Xml.Linq;
 
 namespace Scorpion
 {
     public static class Tiled
     {
-        public static void ParseMap(List<Color> palette, string fullPath, string levelID)
+        public static void ParseMap(List<Color> palette, string mapPath, string levelID)
         {
-            var fileName = Path.GetFileNameWithoutExtension(fullPath);
-            Console.WriteLine("Parsing " + fullPath);
+            var fileName = Path.GetFileNameWithoutExtension(mapPath);
+            Console.WriteLine("Parsing " + mapPath);
             // The map path is appended to the import folder, so callers pass a path relative to
             // it; the file name without extension becomes the output map's name.
-            var tmxMap = new TmxMap(Program.ImportFolder + fullPath);
+            var tmxMap = new TmxMap(Program.ImportFolder + mapPath);
             var outputMap = new Export.OutputMap(fileName, levelID, tmxMap.Width, tmxMap.Height);
             // Layer names are matched after trimming and lowercasing, so " Map " also matches;
             // only the first matching layer is read.
@@ -61,13 +60,13 @@ namespace Scorpion
                 };
                 // Only tiles that carry properties or a type show up here; the loop after this
                 // fills in the rest of the tileset.
-                foreach (var tiledObjectTile in tileset.Tiles.Values)
+                foreach (var tilesetTile in tileset.Tiles.Values)
                 {
-                    var newTile = new Export.TileData() { TileSet = outputTileset, RelativeID = tiledObjectTile.Id };
+                    var newTile = new Export.TileData() { TileSet = outputTileset, RelativeID = tilesetTile.Id };
 
                     string tilename = null;
                     
-                    foreach(var prop in tiledObjectTile.Properties)
+                    foreach(var prop in tilesetTile.Properties)
                     {
                         switch (prop.Key.Trim().ToLower())
                         {
@@ -99,12 +98,12 @@ namespace Scorpion
                         }
                     }
 
-                    var objectTypeName = tiledObjectTile.Type ?? "";
+                    var objectTypeName = tilesetTile.Type ?? "";
                     // A "Type" property, matched case-sensitively, overrides the tile's own type
                     // field.
-                    if (tiledObjectTile.Properties.ContainsKey("Type"))
+                    if (tilesetTile.Properties.ContainsKey("Type"))
                     {
-                        objectTypeName = tiledObjectTile.Properties["Type"];
+                        objectTypeName = tilesetTile.Properties["Type"];
                     }
                     objectTypeName = objectTypeName.Trim().ToLower();
 
@@ -122,7 +121,7 @@ namespace Scorpion
 
                     // Add throws on a duplicate gid, which happens if two tilesets have
                     // overlapping gid ranges.
-                    outputMap.TileDataDict.Add(tiledObjectTile.Id + tileset.FirstGid, newTile);
+                    outputMap.TileDataDict.Add(tilesetTile.Id + tileset.FirstGid, newTile);
                 }
                 // Every gid in the tileset's range gets an entry, so map lookups for plain tiles
                 // never miss. For example, first gid 33 with 16 tiles covers gids 33 to 48.
@@ -227,10 +226,10 @@ namespace Scorpion
         /// result with zeros to at least 24 entries. Longer lists are kept at full length, and a
         /// blank entry makes int.Parse throw.
         /// </summary>
-        private static int[] SplitIntList(string v, int offset = 0)
+        private static int[] SplitIntList(string values, int offset = 0)
         {
             var list = new List<int>();
-            foreach (var p in v.Split(new char[] { ',' }))
+            foreach (var p in values.Split(new char[] { ',' }))
             {
                 list.Add(int.Parse(p) + offset);
             }

@@ -72,8 +72,8 @@ namespace Scorpion.Export
 
         internal static CompareOp Parse(string compareString)
         {
-            string val1 = compareString;
-            string val2 = "";
+            string leftSide = compareString;
+            string rightSide = "";
             int code = 0;
 
 
@@ -83,51 +83,51 @@ namespace Scorpion.Export
             {
                 // Split takes single characters, so this splits on every '=' and drops the empty
                 // pieces; an '=' anywhere else in either value breaks the split as well.
-                var values2 = compareString.Split(new[] { '=', '=' }).Where(p => !string.IsNullOrEmpty(p)).ToArray();
+                var sides = compareString.Split(new[] { '=', '=' }).Where(p => !string.IsNullOrEmpty(p)).ToArray();
 
                 code = COMPARECODE_EQUALS;
-                val1 = values2[0];
-                val2 = values2[1];
+                leftSide = sides[0];
+                rightSide = sides[1];
             }
             else if (compareString.Contains("!="))
             {
-                var values2 = compareString.Split(new[] { '!', '=' }).Where(p => !string.IsNullOrEmpty(p)).ToArray();
+                var sides = compareString.Split(new[] { '!', '=' }).Where(p => !string.IsNullOrEmpty(p)).ToArray();
 
                 code = COMPARECODE_NOTEQUALS;
-                val1 = values2[0];
-                val2 = values2[1];
+                leftSide = sides[0];
+                rightSide = sides[1];
             }
             else if (compareString.Contains(">="))
             {
-                var values2 = compareString.Split(new[] { '>', '=' }).Where(p => !string.IsNullOrEmpty(p)).ToArray();
+                var sides = compareString.Split(new[] { '>', '=' }).Where(p => !string.IsNullOrEmpty(p)).ToArray();
 
                 code = COMPARECODE_GREATHEROREQUAL;
-                val1 = values2[0];
-                val2 = values2[1];
+                leftSide = sides[0];
+                rightSide = sides[1];
             }
             else if (compareString.Contains("<="))
             {
-                var values2 = compareString.Split(new[] { '<', '=' }).Where(p => !string.IsNullOrEmpty(p)).ToArray();
+                var sides = compareString.Split(new[] { '<', '=' }).Where(p => !string.IsNullOrEmpty(p)).ToArray();
 
                 code = COMPARECODE_LESSOREQUAL;
-                val1 = values2[0];
-                val2 = values2[1];
+                leftSide = sides[0];
+                rightSide = sides[1];
             }
             else if (compareString.Contains(">"))
             {
-                var values2 = compareString.Split(new[] { '>' }).Where(p => !string.IsNullOrEmpty(p)).ToArray();
+                var sides = compareString.Split(new[] { '>' }).Where(p => !string.IsNullOrEmpty(p)).ToArray();
 
                 code = COMPARECODE_GREATERTHAN;
-                val1 = values2[0];
-                val2 = values2[1];
+                leftSide = sides[0];
+                rightSide = sides[1];
             }
             else if (compareString.Contains("<"))
             {
-                var values2 = compareString.Split(new[] { '<' }).Where(p => !string.IsNullOrEmpty(p)).ToArray();
+                var sides = compareString.Split(new[] { '<' }).Where(p => !string.IsNullOrEmpty(p)).ToArray();
 
                 code = COMPARECODE_LESSTHAN;
-                val1 = values2[0];
-                val2 = values2[1];
+                leftSide = sides[0];
+                rightSide = sides[1];
             }
             else if (compareString.Contains("="))
             {
@@ -138,8 +138,8 @@ namespace Scorpion.Export
             // giving the not-zero test.
             return new CompareOp()
             {
-                MathOps1 = MathOp.Parse(val1),
-                MathOps2 = MathOp.Parse(val2),
+                MathOps1 = MathOp.Parse(leftSide),
+                MathOps2 = MathOp.Parse(rightSide),
                 CompareCode = code,
             };
         }
@@ -166,39 +166,39 @@ namespace Scorpion.Export
 
             // The leading "+" makes the first value an addition to zero, so the list always
             // alternates operator and operand.
-            List<string> strs = new List<string> { "+" };
+            List<string> tokens = new List<string> { "+" };
             string buffer = "";
             foreach (char c in source)
             {
                 switch (c)
                 {
                     case '+':
-                        strs.Add(buffer);
-                        strs.Add("+");
+                        tokens.Add(buffer);
+                        tokens.Add("+");
                         buffer = "";
                         break;
 
                     case '-':
-                        strs.Add(buffer);
-                        strs.Add("-");
+                        tokens.Add(buffer);
+                        tokens.Add("-");
                         buffer = "";
                         break;
 
                     case '*':
-                        strs.Add(buffer);
-                        strs.Add("*");
+                        tokens.Add(buffer);
+                        tokens.Add("*");
                         buffer = "";
                         break;
 
                     case '/':
-                        strs.Add(buffer);
-                        strs.Add("/");
+                        tokens.Add(buffer);
+                        tokens.Add("/");
                         buffer = "";
                         break;
 
                     case '%':
-                        strs.Add(buffer);
-                        strs.Add("%");
+                        tokens.Add(buffer);
+                        tokens.Add("%");
                         buffer = "";
                         break;
 
@@ -208,27 +208,27 @@ namespace Scorpion.Export
                 }
             }
 
-            strs.Add(buffer);
+            tokens.Add(buffer);
 
             // Any sequence of operators and operands here gives an even count. An empty operand
             // between two operators, as in "a+-1", is kept and passed to the value parser.
-            if (strs.Count % 2 == 1)
+            if (tokens.Count % 2 == 1)
             {
                 throw new System.Exception("Cannot parse maths string " + source + " uneven operations error");
             }
 
-            for (int o = 0; o < strs.Count / 2; o++)
+            for (int o = 0; o < tokens.Count / 2; o++)
             {
                 var newop = new MathOp();
                 ops.Add(newop);
 
                 short value;
-                string varVal;
-                if (Function.ParseValueIsConst(strs[o * 2 + 1], out value, out varVal))
+                string variableName;
+                if (Function.ParseValueIsConst(tokens[o * 2 + 1], out value, out variableName))
                 {
                     newop.ConstantValue = value;
 
-                    switch (strs[o * 2])
+                    switch (tokens[o * 2])
                     {
                         case "+":
                             newop.MATHCODE = VM_Command.MATHCODE_ADD_CONSTANT;
@@ -253,9 +253,9 @@ namespace Scorpion.Export
                 }
                 else
                 {
-                    newop.VariableValue = varVal;
+                    newop.VariableValue = variableName;
 
-                    switch (strs[o * 2])
+                    switch (tokens[o * 2])
                     {
                         case "+":
                             newop.MATHCODE = VM_Command.MATHCODE_ADD_VAR;

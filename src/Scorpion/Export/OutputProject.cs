@@ -263,24 +263,24 @@ namespace Scorpion.Export
                 Function.AddBox(data, actor.HitBox, actor.CollBox);
                 Function.AddBox(data, actor.TalkBox, actor.CollBox);
 
-                int dialog = VM_Knot.TryGetOffsetSafe(actor.DivertPlayerDialogue);
-                int hasCollision = VM_Knot.TryGetOffsetSafe(actor.DivertPlayerCollision);
-                int hasHit = VM_Knot.TryGetOffsetSafe(actor.DivertPlayerHit);
-                int hasProj = VM_Knot.TryGetOffsetSafe(actor.DivertPlayerProjectileCollision);
+                int dialogueOffset = VM_Knot.TryGetOffsetSafe(actor.DivertPlayerDialogue);
+                int collisionOffset = VM_Knot.TryGetOffsetSafe(actor.DivertPlayerCollision);
+                int hitOffset = VM_Knot.TryGetOffsetSafe(actor.DivertPlayerHit);
+                int projectileOffset = VM_Knot.TryGetOffsetSafe(actor.DivertPlayerProjectileCollision);
 
                 // Interaction level: 2 when a dialogue knot exists, 1 when only collision, hit or
                 // projectile knots exist, else 0.
-                if (dialog > 0)
+                if (dialogueOffset > 0)
                     Function.AddWord(data, 2);
-                else if (hasCollision > 0 || hasHit > 0 || hasProj > 0)
+                else if (collisionOffset > 0 || hitOffset > 0 || projectileOffset > 0)
                     Function.AddWord(data, 1);
                 else
                     Function.AddWord(data, 0);
 
-                Function.AddLong(data, dialog);
-                Function.AddLong(data, hasCollision);
-                Function.AddLong(data, hasHit);
-                Function.AddLong(data, hasProj);
+                Function.AddLong(data, dialogueOffset);
+                Function.AddLong(data, collisionOffset);
+                Function.AddLong(data, hitOffset);
+                Function.AddLong(data, projectileOffset);
                 Function.AddLong(data, VM_Knot.TryGetOffsetSafe(actor.DivertAttack));
                 Function.AddLong(data, VM_Knot.TryGetOffsetSafe(actor.DivertSpawn));
                 Function.AddLong(data, VM_Knot.TryGetOffsetSafe(actor.DivertTimer));
@@ -334,20 +334,20 @@ namespace Scorpion.Export
 
             Console.WriteLine("Project panels: " + Panels.Count());
             Function.AddWord(data, Panels.Count);
-            foreach (GamePanel pnl in Panels)
+            foreach (GamePanel panel in Panels)
             {
-                Function.AddWord(data, pnl.FadeIn);
-                Function.AddWord(data, pnl.FadeOut);
-                Function.AddWord(data, pnl.Icon);
-                Function.AddWord(data, pnl.GamePanelOptions.Count);
+                Function.AddWord(data, panel.FadeIn);
+                Function.AddWord(data, panel.FadeOut);
+                Function.AddWord(data, panel.Icon);
+                Function.AddWord(data, panel.GamePanelOptions.Count);
                 // Always eight option slots; unused slots are zero, and options past eight are
                 // counted but not written.
                 for (int i = 0; i < GamePanel.MAXOPTIONS; i++)
                 {
-                    if (i < pnl.GamePanelOptions.Count)
+                    if (i < panel.GamePanelOptions.Count)
                     {
-                        Function.AddWord(data, pnl.GamePanelOptions[i].X);
-                        Function.AddWord(data, pnl.GamePanelOptions[i].Y);
+                        Function.AddWord(data, panel.GamePanelOptions[i].X);
+                        Function.AddWord(data, panel.GamePanelOptions[i].Y);
                     }
                     else
                     {
@@ -355,14 +355,14 @@ namespace Scorpion.Export
                         Function.AddWord(data, 0);
                     }
                 }
-                Function.AddWord(data, pnl.Elements.Count);
+                Function.AddWord(data, panel.Elements.Count);
                 // Always eight element slots; an empty slot writes thirteen zero words to match
                 // the size of a full element.
                 for (int i = 0; i < GamePanel.MAXELEMENTS; i++)
                 {
-                    if (i < pnl.Elements.Count)
+                    if (i < panel.Elements.Count)
                     {
-                        GamePanelElement element = pnl.Elements[i];
+                        GamePanelElement element = panel.Elements[i];
                         Function.AddWord(data, VM_Variable.TryGetNumericID(element.Variable));
                         Function.AddWord(data, 0); // variable index
                         Function.AddByte(data, element.XSpacing);
@@ -396,8 +396,8 @@ namespace Scorpion.Export
                     }
                 }
                 // The blank panel 0 has no image to export.
-                if(pnl.NumericID > 0)
-                    OutputGFX.Export(pnl.SourceImage, pnl.NumericID.ToString(), "img");
+                if(panel.NumericID > 0)
+                    OutputGFX.Export(panel.SourceImage, panel.NumericID.ToString(), "img");
             }
 
             
@@ -445,9 +445,9 @@ namespace Scorpion.Export
             Function.AddWord(vm, VM_Variables.Count);
             // Initial values go out in NumericID order so slot N holds variable N; commands are
             // then serialised in list order.
-            foreach (VM_Variable var in VM_Variables.Values.OrderBy(p => p.NumericID))
+            foreach (VM_Variable variable in VM_Variables.Values.OrderBy(p => p.NumericID))
             {
-                Function.AddWord(vm, var.Value);
+                Function.AddWord(vm, variable.Value);
             }
 
             foreach (VM_Command command in VM_Commands)

@@ -177,13 +177,13 @@ namespace Scorpion.Export
 
             int numNPCs = 0;
 
-            var animDict = new Dictionary<int, int>();
+            var bgTileIndexes = new Dictionary<int, int>();
 
-            var layerDictTilemaps = new Dictionary<int, int>();
+            var fgTileIndexes = new Dictionary<int, int>();
 
             // Index 0 is reserved for the empty tile in both dictionaries.
-            animDict[0] = 0;
-            layerDictTilemaps[0] = 0;
+            bgTileIndexes[0] = 0;
+            fgTileIndexes[0] = 0;
             for (int x = 0; x < Width; x++)
             {
                 for (int y = 0; y < Height; y++)
@@ -193,18 +193,18 @@ namespace Scorpion.Export
 
                     // Background tiles and every frame of their animations get compact indices in
                     // first-seen order.
-                    if (!animDict.ContainsKey(bgid))
-                        animDict.Add(bgid, animDict.Count);
+                    if (!bgTileIndexes.ContainsKey(bgid))
+                        bgTileIndexes.Add(bgid, bgTileIndexes.Count);
 
                     foreach (int k in bgTileData.Animation.AnimFrames)
                     {
-                        if (!animDict.ContainsKey(k))
-                            animDict.Add(k, animDict.Count);
+                        if (!bgTileIndexes.ContainsKey(k))
+                            bgTileIndexes.Add(k, bgTileIndexes.Count);
                     }
 
                     int fgid = FGTileMap[x, y];
-                    if (!layerDictTilemaps.ContainsKey(fgid))
-                        layerDictTilemaps.Add(fgid, layerDictTilemaps.Count);
+                    if (!fgTileIndexes.ContainsKey(fgid))
+                        fgTileIndexes.Add(fgid, fgTileIndexes.Count);
 
                 }
             }
@@ -227,8 +227,8 @@ namespace Scorpion.Export
             // Pixel dimensions assume 16-pixel tiles and use the unpadded size.
             Function.AddWord(output, this.Width * 16);
             Function.AddWord(output, this.Height * 16);
-            Function.AddWord(output, animDict.Count);
-            Function.AddWord(output, layerDictTilemaps.Count);
+            Function.AddWord(output, bgTileIndexes.Count);
+            Function.AddWord(output, fgTileIndexes.Count);
             Function.AddPalette(output, palette);
 
             var animations = new List<TileData>();
@@ -236,18 +236,18 @@ namespace Scorpion.Export
             // Slot 0 stands for "no animation", matching the 0 written for static tiles.
             animations.Add(new TileData());
 
-            var calc_bgtileMap = new int[w, h];
-            var calc_fgtileMap = new int[w, h];
-            var calc_objTileMap = new int[w, h];
+            var paddedBGTileMap = new int[w, h];
+            var paddedFGTileMap = new int[w, h];
+            var paddedObjectTileMap = new int[w, h];
 
             for (int y = 0; y < Height; y++)
             {
                 for (int x = 0; x < Width; x++)
                 {
                     // Copied with a one-tile offset so the border ring stays tile 0.
-                    calc_bgtileMap[x + 1, y + 1] = BGTileMap[x, y];
-                    calc_fgtileMap[x + 1, y + 1] = FGTileMap[x, y];
-                    calc_objTileMap[x + 1, y + 1] = ObjectTileMap[x, y];
+                    paddedBGTileMap[x + 1, y + 1] = BGTileMap[x, y];
+                    paddedFGTileMap[x + 1, y + 1] = FGTileMap[x, y];
+                    paddedObjectTileMap[x + 1, y + 1] = ObjectTileMap[x, y];
                 }
             }
 
@@ -255,25 +255,23 @@ namespace Scorpion.Export
             {
                 for (int x = 0; x < w; x++)
                 {
-                    var objTile = TileDataDict[calc_bgtileMap[x, y]];
+                    var bgTile = TileDataDict[paddedBGTileMap[x, y]];
 
-                    int bgidx = animDict[calc_bgtileMap[x, y]];
-
-                    int tilevalue = bgidx;
+                    int tileValue = bgTileIndexes[paddedBGTileMap[x, y]];
 
                     // The outer ring of the padded map is always solid to keep actors inside.
-                    var isSolid = objTile.IsSolid || x == 0 || y == 0 || x == w - 1 || y == h - 1;
+                    var isSolid = bgTile.IsSolid || x == 0 || y == 0 || x == w - 1 || y == h - 1;
 
-                    var layerObj = TileDataDict[calc_objTileMap[x, y]];
+                    var objectTile = TileDataDict[paddedObjectTileMap[x, y]];
 
-                    if (layerObj.BlockLink != null)
+                    if (objectTile.BlockLink != null)
                     {
-                        if (!OutputProject.Instance.Blocks.ContainsKey(layerObj.BlockLink))
+                        if (!OutputProject.Instance.Blocks.ContainsKey(objectTile.BlockLink))
                         {
-                            throw new Exception("Unknown block type: " + layerObj.BlockLink);
+                            throw new Exception("Unknown block type: " + objectTile.BlockLink);
                         }
 
-                        var block = OutputProject.Instance.Blocks[layerObj.BlockLink];
+                        var block = OutputProject.Instance.Blocks[objectTile.BlockLink];
 
                         // A block overrides the background's solidity; pushable blocks also count
                         // as solid.
@@ -282,26 +280,26 @@ namespace Scorpion.Export
 
 
 
-                    if (layerObj.ObjectType == TileData.ObjectType_Actor || layerObj.ObjectType == TileData.ObjectType_Block)
+                    if (objectTile.ObjectType == TileData.ObjectType_Actor || objectTile.ObjectType == TileData.ObjectType_Block)
                     {
-                        tilevalue |= ((0x1) << TileFlag_HasObject);
+                        tileValue |= ((0x1) << TileFlag_HasObject);
                     }
 
                     if (isSolid)
-                        tilevalue |= ((0x1) << TileFlag_IsSolid);
+                        tileValue |= ((0x1) << TileFlag_IsSolid);
 
-                    if (objTile.IsPressurePlate)
-                        tilevalue |= ((0x1) << TileFlag_IsPressurePlate);
+                    if (bgTile.IsPressurePlate)
+                        tileValue |= ((0x1) << TileFlag_IsPressurePlate);
 
-                    if (layerDictTilemaps[calc_fgtileMap[x, y]] > 0)
-                        tilevalue |= ((0x1) << TileFlag_HasForeground);
+                    if (fgTileIndexes[paddedFGTileMap[x, y]] > 0)
+                        tileValue |= ((0x1) << TileFlag_HasForeground);
 
-                    if (objTile.Animation.TotalFrames > 0)
+                    if (bgTile.Animation.TotalFrames > 0)
                     {
-                        tilevalue |= ((0x1) << TileFlag_HasAnimation);
+                        tileValue |= ((0x1) << TileFlag_HasAnimation);
                     }
 
-                    Function.AddLong(output, tilevalue);
+                    Function.AddLong(output, tileValue);
                 }
             }
 
@@ -309,7 +307,7 @@ namespace Scorpion.Export
             {
                 for (int x = 0; x < w; x++)
                 {
-                    Function.AddByte(output, layerDictTilemaps[calc_fgtileMap[x, y]]);
+                    Function.AddByte(output, fgTileIndexes[paddedFGTileMap[x, y]]);
                 }
             }
 
@@ -317,14 +315,14 @@ namespace Scorpion.Export
             {
                 for (int x = 0; x < w; x++)
                 {
-                    var objTile = TileDataDict[calc_bgtileMap[x, y]];
+                    var bgTile = TileDataDict[paddedBGTileMap[x, y]];
 
-                    if (objTile.Animation.TotalFrames > 0)
+                    if (bgTile.Animation.TotalFrames > 0)
                     {
                         // Each animated cell gets its own animation slot, so one byte per cell
                         // limits the map to 255 animated cells.
                         Function.AddByte(output, animations.Count);
-                        animations.Add(objTile);
+                        animations.Add(bgTile);
                     }
                     else
                     {
@@ -337,18 +335,18 @@ namespace Scorpion.Export
             {
                 for (int x = 0; x < w; x++)
                 {
-                    var layerObj = TileDataDict[calc_objTileMap[x, y]];
+                    var objectTile = TileDataDict[paddedObjectTileMap[x, y]];
 
 
-                    switch (layerObj.ObjectType)
+                    switch (objectTile.ObjectType)
                     {
                         case TileData.ObjectType_Block:
                             // Blocks are stored negated to tell them apart from actor ids in the
                             // same byte.
-                            Function.AddByte(output, -OutputProject.Instance.Blocks[layerObj.BlockLink].NumericID);
+                            Function.AddByte(output, -OutputProject.Instance.Blocks[objectTile.BlockLink].NumericID);
                             break;
                         case TileData.ObjectType_Actor:
-                            Function.AddByte(output, layerObj.ActorLink.GameActor.NumericID);
+                            Function.AddByte(output, objectTile.ActorLink.GameActor.NumericID);
                             break;
                         default:
                             Function.AddByte(output, 0);
@@ -377,7 +375,7 @@ namespace Scorpion.Export
                     for (int frame = 0; frame < anim.Animation.TotalFrames; frame++)
                     {
                         // Frames are rewritten from gids to graphics indices in the .gfx order.
-                        anim.Animation.AnimFrames[frame] = animDict[anim.Animation.AnimFrames[frame]];
+                        anim.Animation.AnimFrames[frame] = bgTileIndexes[anim.Animation.AnimFrames[frame]];
                     }
                     outputAnims.Add(anim.Animation);
                 }
@@ -459,7 +457,7 @@ namespace Scorpion.Export
 
 
             // Graphics are written in index order so each tile's position matches its index.
-            foreach (var tile in animDict.OrderBy(p => p.Value))
+            foreach (var tile in bgTileIndexes.OrderBy(p => p.Value))
             {
                 if (tile.Key == 0)
                 {
@@ -476,7 +474,7 @@ namespace Scorpion.Export
 
 
             // Foreground tiles follow the background tiles as masked graphics.
-            foreach (var tile in layerDictTilemaps.OrderBy(p => p.Value))
+            foreach (var tile in fgTileIndexes.OrderBy(p => p.Value))
             {
                 if (tile.Key == 0)
                 {
@@ -490,8 +488,8 @@ namespace Scorpion.Export
             }
 
             Console.WriteLine("Depth: " + Depth);
-            Console.WriteLine("BG Tiles: " + animDict.Count);
-            Console.WriteLine("FG Tiles: " + layerDictTilemaps.Count);
+            Console.WriteLine("BG Tiles: " + bgTileIndexes.Count);
+            Console.WriteLine("FG Tiles: " + fgTileIndexes.Count);
             Console.WriteLine("Animated tiles: " + (animations.Count - 1));
             // Counts shown exclude the dummy entries at index 0.
             Console.WriteLine("Events: " + (Events.Count - 1));

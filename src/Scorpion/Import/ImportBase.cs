@@ -24,14 +24,14 @@ namespace Scorpion.Import
 
             // Map size is counted in whole 16x16 tiles; leftover pixels past a multiple of 16 on
             // the right or bottom are ignored.
-            int Width = bm.Width / 16;
-            int Height = bm.Height / 16;
+            int mapWidth = bm.Width / 16;
+            int mapHeight = bm.Height / 16;
 
-            int[,] layer = new int[Width, Height];
+            int[,] layer = new int[mapWidth, mapHeight];
 
-            for (int y = 0; y < Height; y++)
+            for (int y = 0; y < mapHeight; y++)
             {
-                for (int x = 0; x < Width; x++)
+                for (int x = 0; x < mapWidth; x++)
                 {
                     // Tile indices are stored one-based, so 0 stays free to mean an empty cell, as
                     // in the secondary layer below.
@@ -41,9 +41,9 @@ namespace Scorpion.Import
             bm.Dispose();
 
             string primaryLayer = "";
-            for (int y = 0; y < Height; y++)
+            for (int y = 0; y < mapHeight; y++)
             {
-                for (int x = 0; x < Width; x++)
+                for (int x = 0; x < mapWidth; x++)
                 {
                     primaryLayer += layer[x, y].ToString() + ",";
                 }
@@ -56,9 +56,9 @@ namespace Scorpion.Import
 
             string secondaryLayer = "";
             //write an empty layer
-            for (int y = 0; y < Height; y++)
+            for (int y = 0; y < mapHeight; y++)
             {
-                for (int x = 0; x < Width; x++)
+                for (int x = 0; x < mapWidth; x++)
                 {
                     secondaryLayer += "0,";
                 }
@@ -72,8 +72,8 @@ namespace Scorpion.Import
             // appear in the file spelled exactly as here.
             string map = File.ReadAllText("template/map_frombitmap.tmx");
 
-            map = map.Replace("{mapwidth}", Width.ToString());
-            map = map.Replace("{mapheight}", Height.ToString());
+            map = map.Replace("{mapwidth}", mapWidth.ToString());
+            map = map.Replace("{mapheight}", mapHeight.ToString());
             map = map.Replace("{primarylayer}", primaryLayer);
             map = map.Replace("{secondarylayer}", secondaryLayer);
             map = map.Replace("{tilecount}", Tiles.Count.ToString());
@@ -142,7 +142,7 @@ namespace Scorpion.Import
         {
             foreach (Color[,] tile in Tiles)
             {
-                bool wrong = false;
+                bool differs = false;
                 for (int ty = 0; ty < 16; ty++)
                 {
                     for (int tx = 0; tx < 16; tx++)
@@ -150,23 +150,17 @@ namespace Scorpion.Import
                         Color c = bm.GetPixel(x * 16 + tx, y * 16 + ty);
                         if (c != tile[tx, ty])
                         {
-                            wrong = true;
-                            break;
-                        }
-                        // Never taken, since wrong is only set just before the break above; the
-                        // check after the inner loop handles the exit.
-                        if (wrong)
-                        {
+                            differs = true;
                             break;
                         }
                     }
-                    if (wrong)
+                    if (differs)
                     {
                         break;
                     }
                 }
 
-                if (!wrong)
+                if (!differs)
                 {
                     // IndexOf finds the same reference under test, so this is the position of the
                     // matching tile.
@@ -174,17 +168,17 @@ namespace Scorpion.Import
                 }
             }
 
-            Color[,] col = new Color[16, 16];
+            Color[,] newTile = new Color[16, 16];
             for (int ty = 0; ty < 16; ty++)
             {
                 for (int tx = 0; tx < 16; tx++)
                 {
                     Color c = bm.GetPixel(x * 16 + tx, y * 16 + ty);
-                    col[tx, ty] = c;
+                    newTile[tx, ty] = c;
                     PaletteSet.Add(c);
                 }
             }
-            Tiles.Add(col);
+            Tiles.Add(newTile);
             return Tiles.Count - 1;
         }
 
