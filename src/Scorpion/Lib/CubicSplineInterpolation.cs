@@ -109,9 +109,6 @@ namespace Scorpion.Lib
                 _splines[i].c = alpha[i] * _splines[i + 1].c + beta[i];
             }
 
-            beta = null;
-            alpha = null;
-
             for (int i = count - 1; i > 0; --i)
             {
                 double hi = points[i].X - points[i - 1].X;

@@ -1,7 +1,5 @@
 using System;
 
-using System.Diagnostics.Contracts;
-
 
 namespace Scorpion.Lib
 {
@@ -10,7 +8,7 @@ namespace Scorpion.Lib
         public static float Fraction2Float(Int16 value)
         {
             // Scales by about 1/32767, so 32767 maps to roughly 1.0 and -32767 to roughly -1.0.
-            return (float)((float)value * 3.051851e-05f);
+            return value * 3.051851e-05f;
         }
 
 
