@@ -160,9 +160,9 @@ namespace Scorpion
                         // Rows are appended to whatever items already holds; nothing is cleared first.
                         while (!sr.EndOfStream)
                         {
-                            string str = await sr.ReadLineAsync();
+                            string line = await sr.ReadLineAsync();
 
-                            string[] values = str.Split(new[] { ',' }, 11);
+                            string[] values = line.Split(new[] { ',' }, 11);
                             // Lines with fewer than 10 fields are skipped silently. The Note column is
                             // optional and takes the rest of the line; a quoted note goes on over the
                             // next lines up to its closing quote, and its doubled quotes stand for one.

@@ -14,7 +14,7 @@ using Xceed.Wpf.Toolkit;
 public partial class MainWindow : Window
 {
     private readonly ObservableCollection<Template> _templates = new();
-    private readonly CancellationTokenSource _cancellationToken = new();
+    private readonly CancellationTokenSource _cancellationTokenSource = new();
 
     public MainWindow()
     {
@@ -32,7 +32,7 @@ public partial class MainWindow : Window
         // sees an open controller while closing.
         if (ControllerManager.Controller is not null)
             await ControllerManager.Controller.CloseAsync();
-        this._cancellationToken.Cancel();
+        this._cancellationTokenSource.Cancel();
         base.OnClosed(e);
     }
 
@@ -55,8 +55,8 @@ public partial class MainWindow : Window
         }
 
         // If connection done, I save the last connection settings
-        var isOepn = ControllerManager.Controller is not null && ControllerManager.Controller.IsOpen;
-        if (isOepn)
+        var isOpen = ControllerManager.Controller is not null && ControllerManager.Controller.IsOpen;
+        if (isOpen)
         {
 
             // A failed save is only logged; the status text below still reports the link as
@@ -73,7 +73,7 @@ public partial class MainWindow : Window
             }
         }
 
-        this.txtConnect.Text = isOepn ? Properties.Resources.Connected : Properties.Resources.Disconnected;
+        this.txtConnect.Text = isOpen ? Properties.Resources.Connected : Properties.Resources.Disconnected;
 
     }
 

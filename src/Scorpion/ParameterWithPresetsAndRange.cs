@@ -30,10 +30,10 @@ namespace Scorpion {
                     // The loop moves on to the next PresetValue sibling only, so comments and other
                     // nodes among the presets are passed over.
                     do {
-                        var parameter = new NamedValue<T>(this);
+                        var preset = new NamedValue<T>(this);
 
                         if (navigator.MoveToChild("Name", string.Empty)) {
-                            parameter.Name = navigator.Value;
+                            preset.Name = navigator.Value;
                             navigator.MoveToParent();
                         }
 
@@ -41,15 +41,15 @@ namespace Scorpion {
                             // Enum values are parsed from their names, because ValueAs cannot
                             // convert to an enum type. This matches the ToString used on save.
                             if (typeof(T).IsEnum) {
-                                parameter.Value = (T)Enum.Parse(typeof(T), navigator.Value);
+                                preset.Value = (T)Enum.Parse(typeof(T), navigator.Value);
                             }
                             else {
-                                parameter.Value = (T)navigator.ValueAs(typeof(T));
+                                preset.Value = (T)navigator.ValueAs(typeof(T));
                             }
                             navigator.MoveToParent();
                         }
 
-                        PresetValues.Add(parameter);
+                        PresetValues.Add(preset);
                     } while (navigator.MoveToNext("PresetValue", string.Empty));
 
                     navigator.MoveToParent();

@@ -43,17 +43,17 @@ namespace Scorpion.Controls
             bindTableSource();
         }
 
-        private void bindTableSource(int n1 = 0, int n2 = int.MaxValue)
+        private void bindTableSource(int start = 0, int end = int.MaxValue)
         {
             // The selection is cleared before the items are replaced.
             logTable.SelectedItem = null;
 
             if (ControllerManager.Controller != null)
             {
-                // The filter range is half-open: rows run from n1 up to but not including n2. For
-                // example, a filter tag of "10:25" shows 15 rows, indexes 10 to 24. With the
+                // The filter range is half-open: rows run from start up to but not including end.
+                // For example, a filter tag of "10:25" shows 15 rows, indexes 10 to 24. With the
                 // defaults, Take(int.MaxValue - 0) returns the whole log.
-                logTable.ItemsSource = ControllerManager.Controller.Log.Skip(n1).Take(n2 - n1).ToList();
+                logTable.ItemsSource = ControllerManager.Controller.Log.Skip(start).Take(end - start).ToList();
                 // The count is always the full log length, not the number of filtered rows.
                 recordsTextBlock.Text = string.Format("Records: {0}", ControllerManager.Controller.Log.Count);
             }
@@ -64,7 +64,7 @@ namespace Scorpion.Controls
             }
         }
 
-        private void bindTileChartsSources(int n1 = 0, int n2 = int.MaxValue)
+        private void bindTileChartsSources(int start = 0, int end = int.MaxValue)
         {
             foreach (var c in _charts)
             {
@@ -79,41 +79,41 @@ namespace Scorpion.Controls
             if (ControllerManager.Controller != null)
             {
                 // Rpm chart
-                var rpmLogData = new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Rpm, Dispatcher, n1, n2);
+                var rpmLogData = new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Rpm, Dispatcher, start, end);
                 rpmLogData.ToLineGraph(rpmChart, Properties.Settings.Default.RpmChartColor, 2, "RPM");
                 // The dashed black lines mark the minimum and maximum of the series over the same
-                // n1..n2 range.
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Rpm, Dispatcher, n1, n2) { Boundary = "ymin" }.AddLineGraph(rpmChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Min"));
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Rpm, Dispatcher, n1, n2) { Boundary = "ymax" }.AddLineGraph(rpmChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Max"));
+                // start..end range.
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Rpm, Dispatcher, start, end) { Boundary = "ymin" }.AddLineGraph(rpmChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Min"));
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Rpm, Dispatcher, start, end) { Boundary = "ymax" }.AddLineGraph(rpmChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Max"));
 
                 // Throttle chart
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Throttle, Dispatcher, n1, n2).ToLineGraph(throttleChart, Properties.Settings.Default.ThrottleChartColor, 2, "Throttle, %");
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Throttle, Dispatcher, n1, n2) { Boundary = "ymin" }.AddLineGraph(throttleChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Min"));
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Throttle, Dispatcher, n1, n2) { Boundary = "ymax" }.AddLineGraph(throttleChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Max"));
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Throttle, Dispatcher, start, end).ToLineGraph(throttleChart, Properties.Settings.Default.ThrottleChartColor, 2, "Throttle, %");
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Throttle, Dispatcher, start, end) { Boundary = "ymin" }.AddLineGraph(throttleChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Min"));
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Throttle, Dispatcher, start, end) { Boundary = "ymax" }.AddLineGraph(throttleChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Max"));
 
                 // Voltage chart
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.VoltageInput, Dispatcher, n1, n2).ToLineGraph(voltageInputChart, Properties.Settings.Default.VoltageInputChartColor, 2, "Input voltage, V");
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.VoltageInput, Dispatcher, n1, n2) { Boundary = "ymin" }.AddLineGraph(voltageInputChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Min"));
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.VoltageInput, Dispatcher, n1, n2) { Boundary = "ymax" }.AddLineGraph(voltageInputChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Max"));
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.VoltageInput, Dispatcher, start, end).ToLineGraph(voltageInputChart, Properties.Settings.Default.VoltageInputChartColor, 2, "Input voltage, V");
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.VoltageInput, Dispatcher, start, end) { Boundary = "ymin" }.AddLineGraph(voltageInputChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Min"));
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.VoltageInput, Dispatcher, start, end) { Boundary = "ymax" }.AddLineGraph(voltageInputChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Max"));
 
                 // Current chart
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Current, Dispatcher, n1, n2).ToLineGraph(currentChart, Properties.Settings.Default.CurrentChartColor, 2, "Current, A");
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Current, Dispatcher, n1, n2) { Boundary = "ymin" }.AddLineGraph(currentChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Min"));
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Current, Dispatcher, n1, n2) { Boundary = "ymax" }.AddLineGraph(currentChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Max"));
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Current, Dispatcher, start, end).ToLineGraph(currentChart, Properties.Settings.Default.CurrentChartColor, 2, "Current, A");
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Current, Dispatcher, start, end) { Boundary = "ymin" }.AddLineGraph(currentChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Min"));
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Current, Dispatcher, start, end) { Boundary = "ymax" }.AddLineGraph(currentChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Max"));
 
                 // Temperature chart
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Temperature, Dispatcher, n1, n2).ToLineGraph(temperatureChart, Properties.Settings.Default.TemperatureChartColor, 2, "Temperature, °C");
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Temperature, Dispatcher, n1, n2) { Boundary = "ymin" }.AddLineGraph(temperatureChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Min"));
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Temperature, Dispatcher, n1, n2) { Boundary = "ymax" }.AddLineGraph(temperatureChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Max"));
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Temperature, Dispatcher, start, end).ToLineGraph(temperatureChart, Properties.Settings.Default.TemperatureChartColor, 2, "Temperature, °C");
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Temperature, Dispatcher, start, end) { Boundary = "ymin" }.AddLineGraph(temperatureChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Min"));
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Temperature, Dispatcher, start, end) { Boundary = "ymax" }.AddLineGraph(temperatureChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Max"));
 
                 // Motor temperature chart
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.MotorTemperature, Dispatcher, n1, n2).ToLineGraph(motorTemperatureChart, Properties.Settings.Default.MotorTemperatureChartColor, 2, "Motor temperature, °C");
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.MotorTemperature, Dispatcher, n1, n2) { Boundary = "ymin" }.AddLineGraph(motorTemperatureChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Min"));
-                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.MotorTemperature, Dispatcher, n1, n2) { Boundary = "ymax" }.AddLineGraph(motorTemperatureChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Max"));
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.MotorTemperature, Dispatcher, start, end).ToLineGraph(motorTemperatureChart, Properties.Settings.Default.MotorTemperatureChartColor, 2, "Motor temperature, °C");
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.MotorTemperature, Dispatcher, start, end) { Boundary = "ymin" }.AddLineGraph(motorTemperatureChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Min"));
+                new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.MotorTemperature, Dispatcher, start, end) { Boundary = "ymax" }.AddLineGraph(motorTemperatureChart, new Pen(new SolidColorBrush(Colors.Black), 1) { DashStyle = DashStyles.Dash, DashCap = PenLineCap.Flat }, new PenDescription("Max"));
             }
         }
 
-        private void bindInOneChartsSources(int n1 = 0, int n2 = int.MaxValue)
+        private void bindInOneChartsSources(int start = 0, int end = int.MaxValue)
         {
             inOneChart.RemoveUserElements();
 
@@ -139,27 +139,27 @@ namespace Scorpion.Controls
 
                 // Rpm chart
                 if (rpmCheckBox.IsChecked != null && (bool) rpmCheckBox.IsChecked)
-                    datas.Add(new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Rpm, Dispatcher, n1, n2) { YNormalize = isCheckBoxCountMoreThanOne}.ToLineGraph(inOneChart, Properties.Settings.Default.RpmChartColor, 2, Properties.Resources.RPM));
+                    datas.Add(new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Rpm, Dispatcher, start, end) { YNormalize = isCheckBoxCountMoreThanOne}.ToLineGraph(inOneChart, Properties.Settings.Default.RpmChartColor, 2, Properties.Resources.RPM));
 
                 // Throttle chart
                 if (throttleCheckBox.IsChecked != null && (bool) throttleCheckBox.IsChecked)
-                    datas.Add(new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Throttle, Dispatcher, n1, n2) { YNormalize = isCheckBoxCountMoreThanOne }.ToLineGraph(inOneChart, Properties.Settings.Default.ThrottleChartColor, 2, Properties.Resources.Throttle));
+                    datas.Add(new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Throttle, Dispatcher, start, end) { YNormalize = isCheckBoxCountMoreThanOne }.ToLineGraph(inOneChart, Properties.Settings.Default.ThrottleChartColor, 2, Properties.Resources.Throttle));
 
                 // Voltage chart
                 if (voltageCheckBox.IsChecked != null && (bool) voltageCheckBox.IsChecked)
-                    datas.Add(new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.VoltageInput, Dispatcher, n1, n2) { YNormalize = isCheckBoxCountMoreThanOne }.ToLineGraph(inOneChart, Properties.Settings.Default.VoltageInputChartColor, 2, Properties.Resources.InputVoltageV));
+                    datas.Add(new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.VoltageInput, Dispatcher, start, end) { YNormalize = isCheckBoxCountMoreThanOne }.ToLineGraph(inOneChart, Properties.Settings.Default.VoltageInputChartColor, 2, Properties.Resources.InputVoltageV));
 
                 // Current chart
                 if (currentCheckBox.IsChecked != null && (bool) currentCheckBox.IsChecked)
-                    datas.Add(new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Current, Dispatcher, n1, n2) { YNormalize = isCheckBoxCountMoreThanOne }.ToLineGraph(inOneChart, Properties.Settings.Default.CurrentChartColor, 2, Properties.Resources.CurrentA));
+                    datas.Add(new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Current, Dispatcher, start, end) { YNormalize = isCheckBoxCountMoreThanOne }.ToLineGraph(inOneChart, Properties.Settings.Default.CurrentChartColor, 2, Properties.Resources.CurrentA));
 
                 // Temperature chart
                 if (temperatureCheckBox.IsChecked != null && (bool) temperatureCheckBox.IsChecked)
-                    datas.Add(new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Temperature, Dispatcher, n1, n2) { YNormalize = isCheckBoxCountMoreThanOne }.ToLineGraph(inOneChart, Properties.Settings.Default.TemperatureChartColor, 2, Properties.Resources.TemperatureC));
+                    datas.Add(new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.Temperature, Dispatcher, start, end) { YNormalize = isCheckBoxCountMoreThanOne }.ToLineGraph(inOneChart, Properties.Settings.Default.TemperatureChartColor, 2, Properties.Resources.TemperatureC));
 
                 // Motor temperature chart
                 if (motorTemperatureCheckBox.IsChecked != null && (bool) motorTemperatureCheckBox.IsChecked)
-                    datas.Add(new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.MotorTemperature, Dispatcher, n1, n2) { YNormalize = isCheckBoxCountMoreThanOne }.ToLineGraph(inOneChart, Properties.Settings.Default.MotorTemperatureChartColor, 2, Properties.Resources.MotorTemperatureC));
+                    datas.Add(new LogChartData(ControllerManager.Controller.Log, ValueConverter.Time, ValueConverter.MotorTemperature, Dispatcher, start, end) { YNormalize = isCheckBoxCountMoreThanOne }.ToLineGraph(inOneChart, Properties.Settings.Default.MotorTemperatureChartColor, 2, Properties.Resources.MotorTemperatureC));
             }
 
             inOneChart.AddChild(
@@ -192,7 +192,7 @@ namespace Scorpion.Controls
                 inOneChart.FitToView();
         }
 
-        private void bindCustomChartsSources(int n1 = 0, int n2 = int.MaxValue)
+        private void bindCustomChartsSources(int start = 0, int end = int.MaxValue)
         {
             customChart.RemoveUserElements();
 
@@ -203,7 +203,7 @@ namespace Scorpion.Controls
                 var xValueConverter = (ValueConverter)xAxisComboBox.SelectedItem;
                 var yValueConverter = (ValueConverter)yAxisComboBox.SelectedItem;
 
-                new LogChartData(ControllerManager.Controller.Log, xValueConverter, yValueConverter, Dispatcher, n1, n2).ToLineGraph(customChart, Properties.Settings.Default.CustomChartColor, 2, string.Format("{0} - {1}", xValueConverter.Name, yValueConverter.Name));
+                new LogChartData(ControllerManager.Controller.Log, xValueConverter, yValueConverter, Dispatcher, start, end).ToLineGraph(customChart, Properties.Settings.Default.CustomChartColor, 2, string.Format("{0} - {1}", xValueConverter.Name, yValueConverter.Name));
             }
 
             // The cursor here has no time mapping because the X axis can be any value, not only
@@ -414,24 +414,24 @@ namespace Scorpion.Controls
         {
             var item = ((ComboBoxItem)logFilter.SelectedItem);
 
-            int n1 = 0;
-            int n2 = int.MaxValue;
+            int start = 0;
+            int end = int.MaxValue;
 
             if (item != null && item.Tag != null)
             {
-                // The tag has the "n1:n2" form written by loadRoutine. The "all records" item has
-                // no tag, so the default full range is used.
+                // The tag has the "start:end" form written by loadRoutine. The "all records" item
+                // has no tag, so the default full range is used.
                 var values = ((string)item.Tag).Split(':');
 
-                n1 = int.Parse(values[0]);
-                n2 = int.Parse(values[1]);
+                start = int.Parse(values[0]);
+                end = int.Parse(values[1]);
             }
 
             // Every view is rebound so they all show the same range.
-            bindTableSource(n1, n2);
-            bindTileChartsSources(n1, n2);
-            bindInOneChartsSources(n1, n2);
-            bindCustomChartsSources(n1, n2);
+            bindTableSource(start, end);
+            bindTileChartsSources(start, end);
+            bindInOneChartsSources(start, end);
+            bindCustomChartsSources(start, end);
         }
 
         private void OnControllerChanged(object sender, EventArgs args)

@@ -155,7 +155,7 @@ namespace Scorpion.Controls
             {
                 // True when more than one series is ticked. Each series is then normalised so that
                 // different units share one Y axis.
-                var checksCount = new[]
+                var isCheckBoxCountMoreThanOne = new[]
                 {
                     rpmCheckBox.IsChecked,
                     throttleCheckBox.IsChecked,
@@ -167,32 +167,32 @@ namespace Scorpion.Controls
 
                 if (rpmCheckBox.IsChecked.HasValue && rpmCheckBox.IsChecked.Value)
                 {
-                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Rpm, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.RpmChartColor, graphName: Properties.Resources.RPM));
+                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Rpm, Dispatcher) { YNormalize = isCheckBoxCountMoreThanOne }.ToLineGraph(inOneChart, Settings.Default.RpmChartColor, graphName: Properties.Resources.RPM));
                 }
 
                 if (throttleCheckBox.IsChecked.HasValue && throttleCheckBox.IsChecked.Value)
                 {
-                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Throttle, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.ThrottleChartColor, graphName: Properties.Resources.Throttle));
+                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Throttle, Dispatcher) { YNormalize = isCheckBoxCountMoreThanOne }.ToLineGraph(inOneChart, Settings.Default.ThrottleChartColor, graphName: Properties.Resources.Throttle));
                 }
 
                 if (voltageCheckBox.IsChecked.HasValue && voltageCheckBox.IsChecked.Value)
                 {
-                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.VoltageInput, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.VoltageInputChartColor, graphName: Properties.Resources.InputVoltageV));
+                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.VoltageInput, Dispatcher) { YNormalize = isCheckBoxCountMoreThanOne }.ToLineGraph(inOneChart, Settings.Default.VoltageInputChartColor, graphName: Properties.Resources.InputVoltageV));
                 }
 
                 if (currentCheckBox.IsChecked.HasValue && currentCheckBox.IsChecked.Value)
                 {
-                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Current, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.CurrentChartColor, graphName: Properties.Resources.CurrentA));
+                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Current, Dispatcher) { YNormalize = isCheckBoxCountMoreThanOne }.ToLineGraph(inOneChart, Settings.Default.CurrentChartColor, graphName: Properties.Resources.CurrentA));
                 }
 
                 if (temperatureCheckBox.IsChecked.HasValue && temperatureCheckBox.IsChecked.Value)
                 {
-                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Temperature, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.TemperatureChartColor, graphName: Properties.Resources.TemperatureC));
+                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.Temperature, Dispatcher) { YNormalize = isCheckBoxCountMoreThanOne }.ToLineGraph(inOneChart, Settings.Default.TemperatureChartColor, graphName: Properties.Resources.TemperatureC));
                 }
 
                 if (motorTemperatureCheckBox.IsChecked.HasValue && motorTemperatureCheckBox.IsChecked.Value)
                 {
-                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.MotorTemperature, Dispatcher) { YNormalize = checksCount }.ToLineGraph(inOneChart, Settings.Default.MotorTemperatureChartColor, graphName: Properties.Resources.MotorTemperatureC));
+                    datas.Add(new LogChartData(ControllerManager.Controller.SoftLog, ValueConverter.Time, ValueConverter.MotorTemperature, Dispatcher) { YNormalize = isCheckBoxCountMoreThanOne }.ToLineGraph(inOneChart, Settings.Default.MotorTemperatureChartColor, graphName: Properties.Resources.MotorTemperatureC));
                 }
             }
 
@@ -299,8 +299,8 @@ namespace Scorpion.Controls
 
             // The same screen point is mapped through each chart's own transform further down.
             // Each chart then zooms about the matching spot in its own data range.
-            var mp = e.GetPosition(main);
-            var m = mp.ScreenToViewport(main.Viewport.Transform);
+            var mousePosition = e.GetPosition(main);
+            var center = mousePosition.ScreenToViewport(main.Viewport.Transform);
 
             // Gives the scale for the visible size: 1.2 for each notch, raised to the number of
             // notches. One notch forward (Delta 120) gives 1 / 1.2 ≈ 0.83, so the view shrinks and
@@ -312,21 +312,21 @@ namespace Scorpion.Controls
 
             // A zoom value of 0 means the axis is left unchanged. When the cursor maps left of the
             // visible X range, only Y is scaled, and likewise below the Y range.
-            var xZoom = m.X >= main.Viewport.Visible.XMin ? zoomMultiplier : 0;
+            var xZoom = center.X >= main.Viewport.Visible.XMin ? zoomMultiplier : 0;
 
-            var yZoom = m.Y >= main.Viewport.Visible.YMin ? zoomMultiplier : 0;
+            var yZoom = center.Y >= main.Viewport.Visible.YMin ? zoomMultiplier : 0;
 
             // Keeps the point under the cursor fixed. For example, XMin 0, width 100, cursor at
             // 50, zoom 1.2 gives XMin -10 and width 120, and 50 stays at the middle.
             foreach (var chart in _charts)
             {
                 if (chart.Equals(main)) continue;
-                var mo = mp.ScreenToViewport(chart.Viewport.Transform);
+                var chartCenter = mousePosition.ScreenToViewport(chart.Viewport.Transform);
 
                 chart.Viewport.Visible = new DataRect
                 {
-                    XMin = xZoom != 0 ? mo.X - (mo.X - chart.Viewport.Visible.XMin) * xZoom : chart.Viewport.Visible.XMin,
-                    YMin = yZoom != 0 ? mo.Y - (mo.Y - chart.Viewport.Visible.YMin) * yZoom : chart.Viewport.Visible.YMin,
+                    XMin = xZoom != 0 ? chartCenter.X - (chartCenter.X - chart.Viewport.Visible.XMin) * xZoom : chart.Viewport.Visible.XMin,
+                    YMin = yZoom != 0 ? chartCenter.Y - (chartCenter.Y - chart.Viewport.Visible.YMin) * yZoom : chart.Viewport.Visible.YMin,
                     Width = xZoom != 0 ? chart.Viewport.Visible.Width * xZoom : chart.Viewport.Visible.Width,
                     Height = yZoom != 0 ? chart.Viewport.Visible.Height * yZoom : chart.Viewport.Visible.Height,
                 };
@@ -359,14 +359,12 @@ namespace Scorpion.Controls
 
                 vis = chart.Viewport.Visible;
 
-                double xMin = vis.XMin, yMin = vis.YMin;
-
                 // For example, a source width of 200 and a pan of 20 moves each other chart by 10%
                 // of its own width.
-                var xmin = xMin + vis.Width * (panX / width);
-                var ymin = yMin + vis.Height * (panY / height);
+                var xMin = vis.XMin + vis.Width * (panX / width);
+                var yMin = vis.YMin + vis.Height * (panY / height);
 
-                chart.Viewport.Visible = new DataRect(xmin, ymin, vis.Width, vis.Height);
+                chart.Viewport.Visible = new DataRect(xMin, yMin, vis.Width, vis.Height);
             }
         }
 

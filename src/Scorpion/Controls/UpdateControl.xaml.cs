@@ -98,15 +98,15 @@ namespace Scorpion.Controls
 		{
 			try
 			{
-				string _location = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
-                string _fileDrvTestApp = System.Environment.Is64BitOperatingSystem ? Settings.Default.VLinkDrvTest64 : Settings.Default.VLinkDrvTest32;
-				_fileDrvTestApp = Path.Combine(_location, _fileDrvTestApp);
+				string location = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+                string driverTestApp = System.Environment.Is64BitOperatingSystem ? Settings.Default.VLinkDrvTest64 : Settings.Default.VLinkDrvTest32;
+				driverTestApp = Path.Combine(location, driverTestApp);
 
-                string _path = Environment.GetEnvironmentVariable("WINDIR");
-			    string _systemCmd = System.Environment.Is64BitOperatingSystem ? Settings.Default.VLinkDrvTest64Cmd : Settings.Default.VLinkDrvTest32Cmd;
-                _systemCmd = Path.Combine(_path, _systemCmd);
+                string windowsFolder = Environment.GetEnvironmentVariable("WINDIR");
+			    string systemCmd = System.Environment.Is64BitOperatingSystem ? Settings.Default.VLinkDrvTest64Cmd : Settings.Default.VLinkDrvTest32Cmd;
+                systemCmd = Path.Combine(windowsFolder, systemCmd);
 			    // Use ProcessStartInfo class
-			    ProcessStartInfo startInfo = new ProcessStartInfo( _systemCmd, "/C \"" + _fileDrvTestApp + "\"" )
+			    ProcessStartInfo startInfo = new ProcessStartInfo( systemCmd, "/C \"" + driverTestApp + "\"" )
 			    { Verb = "runas" };
 				Process.Start(startInfo);
 			}

@@ -114,11 +114,11 @@ namespace Scorpion.D3Charts
 				.Select(p => p.BindIndex).ToArray();
 			// Knots are built from the curve after the edit at index, so the dragged value is one
 			// of them when its index has a handle.
-			CubicSplineInterpolation csp = new CubicSplineInterpolation(
+			CubicSplineInterpolation spline = new CubicSplineInterpolation(
 				Curve.Select((v, i) => new Point2D(i, v)).Where(p => pointIndexes.Contains((int)p.X)).ToArray());
 			for (int i = 0; i < Curve.Length; i++)
 			{
-				float interpolated = (float)csp.Calculate(i);
+				float interpolated = (float)spline.Calculate(i);
 				// The spline can overshoot between knots, so each interpolated value is clamped to
 				// the same [0, CurveNorm] range as the edited value.
 				if(interpolated > _curveControl.CurveNorm)

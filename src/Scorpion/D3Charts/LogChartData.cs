@@ -24,13 +24,13 @@ namespace Scorpion.D3Charts
 	{
 		private readonly Dispatcher _dispatcher;
 		/// <summary>
-		/// Range of source items to plot: items from index _n1 up to, but not including, _n2.
+		/// Range of source items to plot: items from index _start up to, but not including, _end.
 		/// </summary>
-		private readonly int _n1;
-		private readonly int _n2;
+		private readonly int _start;
+		private readonly int _end;
 
 		public LogChartData(ReadOnlyObservableCollection<LogItem> source,
-			ValueConverter xConverter, ValueConverter yConverter, Dispatcher dispatcher, int n1 = 0, int n2 = Int32.MaxValue)
+			ValueConverter xConverter, ValueConverter yConverter, Dispatcher dispatcher, int start = 0, int end = Int32.MaxValue)
 		{
 			if (source == null)
 				throw new ArgumentNullException("source");
@@ -40,8 +40,8 @@ namespace Scorpion.D3Charts
 				throw new ArgumentNullException("yConverter");
 			if (dispatcher == null)
 				throw new ArgumentNullException("dispatcher");
-			_n1 = n1;
-			_n2 = n2;
+			_start = start;
+			_end = end;
 			Source = source;
 			XConverter = xConverter;
 			YConverter = yConverter;
@@ -147,7 +147,7 @@ namespace Scorpion.D3Charts
 		/// <returns>New instance of LogChartDataIterator as IPointEnumerator.</returns>
 		public IPointEnumerator GetEnumerator(DependencyObject context)
 		{
-			return new LogChartDataIterator(this, _n1, _n2);
+			return new LogChartDataIterator(this, _start, _end);
 		}
 
 		public LogChartData ToLineGraph(Plotter2D plotter, Color color, double thickness = 2, string graphName = null)
@@ -185,16 +185,16 @@ namespace Scorpion.D3Charts
 
 		/// <summary>Creates an instance of LogChartDataIterator</summary>
 		/// <param name="data">Data source on which new iterator runs</param>
-		public LogChartDataIterator(LogChartData data, int n1 = 0, int n2 = Int32.MaxValue)
+		public LogChartDataIterator(LogChartData data, int start = 0, int end = Int32.MaxValue)
 		{
 			_data = data;
 			// Copies the source first, so later additions to the collection do not affect an
-			// enumeration already in progress. Skip(n1).Take(n2 - n1) with n1 = 10, n2 = 20 yields
-			// items 10..19; with the default n2 the whole tail is taken.
+			// enumeration already in progress. Skip(start).Take(end - start) with start = 10,
+			// end = 20 yields items 10..19; with the default end the whole tail is taken.
 			List<LogItem> items = data.Source
 				.ToList()
-				.Skip(n1)
-				.Take(n2 - n1)
+				.Skip(start)
+				.Take(end - start)
 				.ToList();
 			_enumerator = items.GetEnumerator();
 			// Normalization divides by the maximum, so the ranges are widened over all items before

@@ -7,11 +7,11 @@ namespace Scorpion.Lib
         public static byte[] ParseHex(string hex)
         {
             // Expects an even number of hex digits, two per output byte.
-            int offset = hex.Length;
+            int length = hex.Length;
 
-            var byteArray = new byte[offset / 2];
+            var byteArray = new byte[length / 2];
 
-            for (int i = 0; i < offset; i += 2)
+            for (int i = 0; i < length; i += 2)
             {
                 byteArray[i / 2] = Convert.ToByte(hex.Substring(i, 2), 16);
             }
