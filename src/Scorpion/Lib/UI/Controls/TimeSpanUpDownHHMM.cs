@@ -19,31 +19,30 @@ namespace Scorpion.Lib.UI.Controls
             var tDateTimeInfo = t.Assembly.GetType("Xceed.Wpf.Toolkit.DateTimeInfo");
             var tList = typeof(List<>).MakeGenericType(tDateTimeInfo);
 
-            var list = Activator.CreateInstance(tList);
-            var pInfo= t.GetField("_dateTimeInfoList", bindFlags);
+            var listField = t.GetField("_dateTimeInfoList", bindFlags);
             // The base class's private list is fetched and edited in place, so the base control
             // keeps using the same instance.
-            list = pInfo.GetValue(this);
+            var list = listField.GetValue(this);
 
-            var mInfo = tList.GetMethod("Clear");
-            mInfo.Invoke(list, new object[0]);
+            var listMethod = tList.GetMethod("Clear");
+            listMethod.Invoke(list, new object[0]);
 
             // NOTE: need to copy this from the assembly as it has protection level assembly only
-            object[] daytimeArray = {	instantiateDateTimeInfo(tDateTimeInfo, DateTimePart.Minute, 2, "mm", null, false),
+            object[] timeParts = {	instantiateDateTimeInfo(tDateTimeInfo, DateTimePart.Minute, 2, "mm", null, false),
                                 instantiateDateTimeInfo(tDateTimeInfo, DateTimePart.Other, 2, null, ":", true),
                                 instantiateDateTimeInfo(tDateTimeInfo, DateTimePart.Second, 2, "ss", null, false) };
 
-            foreach (var info in daytimeArray)
+            foreach (var info in timeParts)
             {
-                mInfo = tList.GetMethod("Add");
-                mInfo.Invoke(list, new[] { info });
+                listMethod = tList.GetMethod("Add");
+                listMethod.Invoke(list, new[] { info });
             }
 
            // An existing value is parsed again so its text matches the new segment layout.
            if(this.Value.HasValue)
            {
-               var m2Info = t.GetMethod("ParseValueIntoTimeSpanInfo",BindingFlags.Instance | BindingFlags.NonPublic);
-               m2Info.Invoke(this,new object[0]);
+               var parseMethod = t.GetMethod("ParseValueIntoTimeSpanInfo",BindingFlags.Instance | BindingFlags.NonPublic);
+               parseMethod.Invoke(this,new object[0]);
             }
         }
 
@@ -51,17 +50,17 @@ namespace Scorpion.Lib.UI.Controls
         /// Sets each segment property by reflection; a renamed property in the toolkit makes
         /// GetProperty return null and this throws.
         /// </summary>
-        protected object instantiateDateTimeInfo(Type type, DateTimePart partType, int lenght, string format, string content, bool isReadOnly)
+        protected object instantiateDateTimeInfo(Type type, DateTimePart partType, int length, string format, string content, bool isReadOnly)
         {
 
-            var defInstance = Activator.CreateInstance(type);
-            type.GetProperty("Type").SetValue(defInstance, partType, new object[0]);
-            type.GetProperty("Length").SetValue(defInstance, lenght, new object[0]);
-            type.GetProperty("Format").SetValue(defInstance, format, new object[0]);
-            type.GetProperty("Content").SetValue(defInstance, content, new object[0]);
-            type.GetProperty("IsReadOnly").SetValue(defInstance, isReadOnly, new object[0]);
+            var dateTimeInfo = Activator.CreateInstance(type);
+            type.GetProperty("Type").SetValue(dateTimeInfo, partType, new object[0]);
+            type.GetProperty("Length").SetValue(dateTimeInfo, length, new object[0]);
+            type.GetProperty("Format").SetValue(dateTimeInfo, format, new object[0]);
+            type.GetProperty("Content").SetValue(dateTimeInfo, content, new object[0]);
+            type.GetProperty("IsReadOnly").SetValue(dateTimeInfo, isReadOnly, new object[0]);
 
-            return defInstance;
+            return dateTimeInfo;
 
         }
 
